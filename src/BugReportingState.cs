@@ -1,0 +1,10 @@
+/// <summary>
+/// Global namespace; Idle is 0, so a default-initialized state reads as Idle.
+/// </summary>
+public enum BugReportingState
+{
+	Idle,
+	CreatingBugReport,
+	ShowingForm,
+	SubmittingForm
+}

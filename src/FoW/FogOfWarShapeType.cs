@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace FoW
+{
+	public enum FogOfWarShapeType
+	{
+		Circle,
+		Box,
+		Texture
+	}
+}
