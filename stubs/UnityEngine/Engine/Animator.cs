@@ -1,0 +1,165 @@
+// Stand-in for Unity: Animator parameters and states, with StateMachineBehaviour callbacks; nothing is posed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public enum AnimatorCullingMode
+    {
+        AlwaysAnimate
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal AnimatorStateInfo(float normalizedTime)
+        {
+            this.normalizedTime = normalizedTime;
+        }
+
+        public float normalizedTime { get; }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    // Play enters any named state, which lasts kStateLength seconds of scaled time; every attached
+    // behaviour gets the callbacks of every state. Triggers read true until the next animator update.
+    public class Animator : Behaviour
+    {
+        private const float kStateLength = 0.5f;
+
+        public AnimatorCullingMode cullingMode;
+
+        // After Instantiate these are the prefab's, until OwnBehaviours gives this animator its own copies.
+        [SerializeField] private List<StateMachineBehaviour> m_Behaviours = new List<StateMachineBehaviour>();
+        private bool mOwnsBehaviours;
+
+        private readonly Dictionary<string, int> mIntegers = new Dictionary<string, int>();
+        private readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
+        private readonly Dictionary<string, bool> mBools = new Dictionary<string, bool>();
+        private readonly HashSet<string> mSetTriggers = new HashSet<string>();
+        private string mPendingState;
+        private string mCurrentState;
+        private float mNormalizedTime;
+
+        public void SetInteger(string name, int value) { mIntegers[name] = value; }
+        public int GetInteger(string name) { return mIntegers.TryGetValue(name, out int value) ? value : 0; }
+        public void SetFloat(string name, float value) { mFloats[name] = value; }
+        public float GetFloat(string name) { return mFloats.TryGetValue(name, out float value) ? value : 0f; }
+        public void SetBool(string name, bool value) { mBools[name] = value; }
+        public bool GetBool(string name) { return mBools.TryGetValue(name, out bool value) && value; }
+
+        public void SetTrigger(string name)
+        {
+            mBools[name] = true;
+            mSetTriggers.Add(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            mBools[name] = false;
+            mSetTriggers.Remove(name);
+        }
+
+        // The state is entered on the animator's next update.
+        public void Play(string stateName)
+        {
+            mPendingState = stateName;
+        }
+
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+        {
+            OwnBehaviours();
+            return m_Behaviours.OfType<T>().ToArray();
+        }
+
+        // Stand-in only: attaches a behaviour (in Unity they sit on the controller's states).
+        public void AddBehaviour(StateMachineBehaviour behaviour)
+        {
+            OwnBehaviours();
+            m_Behaviours.Add(behaviour);
+        }
+
+        internal override void EngineUpdate()
+        {
+            foreach (string trigger in mSetTriggers)
+            {
+                mBools[trigger] = false;
+            }
+            mSetTriggers.Clear();
+
+            if (mPendingState != null)
+            {
+                if (mCurrentState != null)
+                {
+                    Notify((behaviour, info) => behaviour.OnStateExit(this, info, 0));
+                }
+                mCurrentState = mPendingState;
+                mPendingState = null;
+                mNormalizedTime = 0f;
+                Notify((behaviour, info) => behaviour.OnStateEnter(this, info, 0));
+            }
+            else if (mCurrentState != null)
+            {
+                mNormalizedTime = Mathf.Min(1f, mNormalizedTime + Time.deltaTime / kStateLength);
+                if (mNormalizedTime < 1f)
+                {
+                    Notify((behaviour, info) => behaviour.OnStateUpdate(this, info, 0));
+                }
+                else
+                {
+                    mCurrentState = null;
+                    Notify((behaviour, info) => behaviour.OnStateExit(this, info, 0));
+                }
+            }
+        }
+
+        private void Notify(Action<StateMachineBehaviour, AnimatorStateInfo> callback)
+        {
+            OwnBehaviours();
+            AnimatorStateInfo info = new AnimatorStateInfo(mNormalizedTime);
+            foreach (StateMachineBehaviour behaviour in m_Behaviours.ToArray())
+            {
+                callback(behaviour, info);
+            }
+        }
+
+        // Like Unity, each animator runs its own instances of the behaviours.
+        private void OwnBehaviours()
+        {
+            if (!mOwnsBehaviours)
+            {
+                mOwnsBehaviours = true;
+                for (int i = 0; i < m_Behaviours.Count; i++)
+                {
+                    m_Behaviours[i] = CopyBehaviour(m_Behaviours[i]);
+                }
+            }
+        }
+
+        // A new instance with the original's serialized fields (public or [SerializeField]) copied shallowly.
+        private static StateMachineBehaviour CopyBehaviour(StateMachineBehaviour original)
+        {
+            StateMachineBehaviour copy = (StateMachineBehaviour)Activator.CreateInstance(original.GetType(), true);
+            for (Type type = original.GetType(); type != typeof(StateMachineBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false)
+                        && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
+                    {
+                        field.SetValue(copy, field.GetValue(original));
+                    }
+                }
+            }
+            copy.name = original.name;
+            return copy;
+        }
+    }
+}
