@@ -38,11 +38,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Makes a prefab asset: in no scene, never woken or updated, skipped by finds. Made with a
-        /// parent, it is part of that prefab.
+        /// parent, it is part of that prefab. A transformType (e.g. RectTransform) replaces its Transform.
         /// </summary>
-        public static GameObject CreatePrefab(string name, Transform parent = null)
+        public static GameObject CreatePrefab(string name, Transform parent = null, Type transformType = null)
         {
-            var go = new GameObject(name);
+            var go = transformType == null ? new GameObject(name) : new GameObject(name, transformType);
             go.mIsPrefabAsset = true;
             if (parent != null)
             {
