@@ -1,5 +1,5 @@
 using Assets.Scripts.Components.Catalog;
-using Assets.Scripts.Service.Services;
+using static Assets.Scripts.Service.Services;
 using System;
 using UnityEngine;
 

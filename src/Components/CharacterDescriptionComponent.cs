@@ -1,7 +1,7 @@
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Persistence;
 using UnityEngine;
-using Assets.Scripts.Service.AutonomySchedulerService;
+using static Assets.Scripts.Service.AutonomySchedulerService;
 using Assets.Scripts.Components.Stats;
 using Assets.Scripts.Components.CharacterDescription;
 

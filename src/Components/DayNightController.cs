@@ -1,4 +1,3 @@
-using Assets.Scripts.Components.Construction;
 using Assets.Scripts.HelperClasses;
 using Assets.Scripts.Service;
 using UnityEngine;

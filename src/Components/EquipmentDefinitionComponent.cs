@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Components.Catalog;
 using Assets.Scripts.Service;
-using Assets.Scripts.Service.Catalog;
 using Assets.Scripts.Service.Persistence;
 using UnityEngine;
 

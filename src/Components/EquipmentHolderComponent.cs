@@ -71,7 +71,7 @@ namespace Assets.Scripts.Components
             }
 
             // Create a new instance of the equippable item and equip it
-            var instance = catalogData.CreateNewObject(addToScene: true);
+            var instance = catalogData.CreateNewObject(initiallyActive: true);
             // Add would throw on an existing key, so the slot must already have been cleared by
             // Unequip above.
             mEquippedItems.Add(itemDef.Slot, new GameObjectRef(instance));

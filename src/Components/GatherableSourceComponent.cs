@@ -2,7 +2,6 @@ using System.Linq;
 using Assets.Scripts.Components.Catalog;
 using Assets.Scripts.Components.Professions;
 using Assets.Scripts.Service;
-using Assets.Scripts.Util;
 using UnityEngine;
 
 namespace Assets.Scripts.Components

@@ -16,6 +16,7 @@ namespace Assets.Scripts.Components
 		WEAPONS,
 		ARMOR,
 		FURNITURE,
-		PROFESSION_TOKEN
+		PROFESSION_TOKEN,
+		TEMPORARY
 	}
 }

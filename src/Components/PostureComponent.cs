@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Persistence;
-using Assets.Scripts.Service.Actions;
 using Assets.Scripts.Interactions;
 using Assets.Scripts.Components.Postures;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts.Components.Professions;
 using Assets.Scripts.Service.Persistence;
-using Assets.Scripts.Service.Services;
+using static Assets.Scripts.Service.Services;
 using Assets.Scripts.Components.Headlines;
 using Assets.Scripts.Components;
 

@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.Components.Catalog;
 using System.Collections.Generic;
-using Assets.Scripts.Service.Services;
+using static Assets.Scripts.Service.Services;
 using Assets.Scripts.Service;
 using System.Text;
 using UnityEngine;

@@ -305,7 +305,8 @@ namespace Assets.Scripts.Components
         {
             Default = 0,
             Run,
-            ForceWalk
+            ForceWalk,
+            Unspecified
         };
         #endregion
 

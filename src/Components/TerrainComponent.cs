@@ -1,3 +1,4 @@
+using Assets.Scripts.Service;
 using UnityEngine;
 
 namespace Assets.Scripts.Components

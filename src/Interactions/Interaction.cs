@@ -41,10 +41,13 @@ namespace Assets.Scripts.Interactions
             POSTURE_TRANSITION = 5,         // Used by transition interactions, generally stand and sit
             FULFILL_NEEDS = 6,              // Used by interactions that would fulfill needs
             SOCIAL_RESPONSE = 10,           // High end of low priorty range. Given to npc-points-wand-at-player type responses and other reaction animations.
+            MEDIUMHIGH = 50,                // Highest running priority a character may have and still be asked to chat.
             COMBAT_NONCRITICAL = 99,        // Noncritical combat, such as pre-attack posturing
             COMBAT = 100,                   // Admittedly vague, but higher than combat non-critical.
             COMBAT_CRITICAL = 101,          // Combat interactions that should interrupt anything
+            HIGH = 500,                     // Ceiling of the autonomous levels: everything at or below it counts as autonomous.
             USER_DIRECTED = 1000,           // Part of the priority range handled by the laning system. Generally in the player's hands.
+            NOINTERRUPT = 1500,             // A character running at this level or above does not respond to an attack.
             MOTIVE_DISTRESS = 2000,         // Motive has bottomed out, needs to be resolved immediately
             FORCED = 10000,                 // Part of the priority range used when the player is testing things out or a quest needs someone to perform a task immediately.
             MAX_DEATH = 1000000             // As long as there is no final cancel, die should always be able to preempt, 

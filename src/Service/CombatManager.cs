@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Events;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Events;
 using Assets.Scripts.Service.DateTime;
 using Assets.Scripts.Service.Events;
 using Assets.Scripts.Service.Persistence;

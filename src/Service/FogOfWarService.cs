@@ -1,5 +1,5 @@
 using Assets.Scripts.Service.Persistence;
-using Assets.Scripts.Utils;
+using static Assets.Scripts.Service.Utils;
 using UnityEngine;
 
 namespace Assets.Scripts.Service

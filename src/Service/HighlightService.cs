@@ -1,5 +1,5 @@
 using Assets.Scripts.Components;
-using Assets.Scripts.Utils;
+using static Assets.Scripts.Service.Utils;
 using cakeslice;
 using UnityEngine;
 

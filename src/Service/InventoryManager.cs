@@ -3,7 +3,7 @@ using Assets.Scripts.Components.Catalog;
 using Assets.Scripts.Components.Interactions;
 using Assets.Scripts.Service.Events;
 using Assets.Scripts.Service.Persistence;
-using Assets.Scripts.Utils;
+using static Assets.Scripts.Service.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Text;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Catalog;
-using Assets.Scripts.Components.People;
 
 namespace Assets.Scripts.Service
 {

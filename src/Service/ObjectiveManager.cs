@@ -68,7 +68,7 @@ namespace Assets.Scripts.Service
     {
       foreach (ObjectiveTracker tracker in mObjectiveTrackers)
       {
-        if (tracker.Tuning.UpdateOnEvent != GlobalEventType.NONE)
+        if (tracker.Tuning.UpdateOnEvent != GlobalEventType.kUnknown)
         {
           // NONE means the tracker is never updated through events.
           Services.EventsManager.AddListener(tracker.Tuning.UpdateOnEvent, gameObject);

@@ -2,10 +2,8 @@ using Assets.Scripts.Components;
 using UnityEngine;
 using Assets.Scripts.Service;
 using System.Collections.Generic;
-using Assets.Scripts.Components.Needs;
 using Assets.Scripts.Service.DateTime;
 using Assets.Scripts.Service.Events;
-using Assets.Scripts.Service.Pathfinding;
 using Assets.Scripts.Service.Persistence;
 
 namespace Assets.Scripts.Service

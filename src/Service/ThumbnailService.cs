@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Components;
 using UnityEngine;
 using UnityEngine.Rendering;
-using Utils = Assets.Scripts.Utility.Utils;
 
 namespace Assets.Scripts.Service
 {

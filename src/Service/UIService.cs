@@ -9,7 +9,6 @@ using Assets.Scripts.UI.Widgets.Dialog;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils = Assets.Scripts.Utility.Utils;
 
 namespace Assets.Scripts.Service
 {

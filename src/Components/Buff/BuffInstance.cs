@@ -41,7 +41,7 @@ public class BuffInstance
 
     public void TryToSolve()
     {
-        if (Definition.MotiveToSolve != Motives.Motive.NONE)
+        if (Definition.MotiveToSolve != Motives.Motive.UNKNOWN)
         {
             // Skipped when the current interaction already satisfies the motive, so the character
             // is not pulled into a duplicate task.

@@ -1,3 +1,4 @@
+using Assets.Scripts.Service;
 using Assets.Scripts.Components.Motives;
 using UnityEngine;
 

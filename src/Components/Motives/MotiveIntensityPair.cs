@@ -1,4 +1,3 @@
-using Assets.Scripts.Components.Buffs;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Persistence;
 using System;

@@ -51,14 +51,14 @@ namespace Assets.Scripts.Components.Postures
             return Services.Localization.LocalizeString(Tuning.LocalizedName, mActorRef.Get(), mLinkedObjectRef.Get());
         }
 
-        public override Interactions.Interaction GetTransitionToStanding()
+        public override Assets.Scripts.Interactions.Interaction GetTransitionToStanding()
         {
             var interactionDef = Tuning.TransitionToStanding;
-            Interactions.InteractionData data = new Interactions.InteractionData(mActorRef.Get(), mLinkedObjectRef.Get(), Interactions.Interaction.InteractionPriority.POSTURE_TRANSITION);
+            Assets.Scripts.Interactions.InteractionData data = new Assets.Scripts.Interactions.InteractionData(mActorRef.Get(), mLinkedObjectRef.Get(), Assets.Scripts.Interactions.Interaction.InteractionPriority.POSTURE_TRANSITION);
             return interactionDef.CreateAndSetupInstance(data);
         }
 
-        public override bool SatisfiesStipulation(PostureStipulation stipulation, Interactions.InteractionData data)
+        public override bool SatisfiesStipulation(PostureStipulation stipulation, Assets.Scripts.Interactions.InteractionData data)
         {
             if (stipulation == PostureStipulation.IS_TARGET)
             {

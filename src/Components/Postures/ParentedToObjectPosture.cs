@@ -50,7 +50,7 @@ namespace Assets.Scripts.Components.Postures
                 actor.transform.localPosition = Vector3.zero;
                 actor.transform.localRotation = Quaternion.identity;
 
-                if (bpt.AttachmentSlotName != SlotComponent.SlotName.None)
+                if (bpt.AttachmentSlotName != SlotComponent.SlotName.UNKNOWN)
                 {
                     SlotComponent sc = linkedObject.GetComponent<SlotComponent>();
                     if (sc != null)

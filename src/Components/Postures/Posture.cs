@@ -59,7 +59,7 @@ namespace Assets.Scripts.Components.Postures
 
         public abstract void Idle();
 
-        public abstract Interactions.Interaction GetTransitionToStanding();
+        public abstract Assets.Scripts.Interactions.Interaction GetTransitionToStanding();
 
         public abstract bool AllowRouting();
     }

@@ -31,7 +31,7 @@ namespace Assets.Scripts.Components.Postures
         {
         }
 
-        public override Interactions.Interaction GetTransitionToStanding()
+        public override Assets.Scripts.Interactions.Interaction GetTransitionToStanding()
         {
             return null;
         }

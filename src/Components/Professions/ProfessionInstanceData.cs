@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Service.Services;
+using static Assets.Scripts.Service.Services;
 using Assets.Scripts.Service.Persistence;
+using Assets.Scripts.Service;
 using UnityEngine;
 
 namespace Assets.Scripts.Components.Professions
@@ -168,7 +169,7 @@ namespace Assets.Scripts.Components.Professions
             long[] apps = mApprenticeIds.ToArray();
             for( int i = 0; i < apps.Length; ++i )
             {
-                if( ObjectManager.GetObject( apps[i] ) == null )
+                if( Services.ObjectManager.GetObject( apps[i] ) == null )
                 {
                     mApprenticeIds.Remove( apps[i] );
                 }

@@ -1,3 +1,4 @@
+using Assets.Scripts.Service;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;

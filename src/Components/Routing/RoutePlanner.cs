@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Assets.Scripts.Service.UI;
-using Assets.Scripts.Content;
+using Assets.Scripts.Service;
 
 namespace Assets.Scripts.Components.Routing
 {

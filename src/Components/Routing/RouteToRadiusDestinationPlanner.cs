@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts.Components.Postures;
+using Assets.Scripts.Service;
 
 namespace Assets.Scripts.Components.Routing
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Assets.Scripts.Service;
 
 namespace Assets.Scripts.Components.Routing
 {

@@ -1,5 +1,6 @@
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Professions;
+using Assets.Scripts.Service;
 using UnityEngine;
 
 namespace Assets.Scripts.Interactions.Definitions

@@ -9,7 +9,6 @@ using Assets.Scripts.HelperClasses;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.DateTime;
 using Assets.Scripts.UI;
-using Assets.Scripts.Components.Skills;
 using UnityEngine.AI;
 
 namespace Assets.Scripts.Interactions.Definitions

@@ -33,7 +33,7 @@ namespace Assets.Scripts.Interactions.Definitions
                 movingTargetPlanner.ChaseDestination( Target, 1, 5 );
 
                 // Run ends when the route ends.
-                yield return movingTargetPlanner.ExecuteRoute( this, Actor.GetComponent<RoutingComponent>());
+                yield return movingTargetPlanner.ExecuteRoute( this, Actor.GetComponent<RoutingComponent>(), InteractionDefinition.Tuning.RoutingReserve);
 
             } // end function
         } // end private class

@@ -10,7 +10,6 @@ using Assets.Scripts.HelperClasses;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.DateTime;
 using Assets.Scripts.UI;
-using Assets.Scripts.Components.Skills;
 
 namespace Assets.Scripts.Interactions.Definitions
 {

@@ -1,6 +1,6 @@
 using Assets.Scripts.Components.Catalog;
 using Assets.Scripts.Service;
-using Assets.Scripts.Service.FactionManager;
+using static Assets.Scripts.Service.FactionManager;
 using System.Collections;
 using UnityEngine;
 

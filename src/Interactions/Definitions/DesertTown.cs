@@ -2,7 +2,7 @@ using System.Collections;
 using Assets.Scripts.Components;
 using Assets.Scripts.Service;
 using UnityEngine;
-using Assets.Scripts.Service.FactionManager;
+using static Assets.Scripts.Service.FactionManager;
 
 namespace Assets.Scripts.Interactions.Definitions
 {

@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Professions;
 using Assets.Scripts.Service;
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Scripts.Service.FactionManager;
+using static Assets.Scripts.Service.FactionManager;
 
 namespace Assets.Scripts.Interactions.Definitions
 {

@@ -1,5 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Components;
+using Assets.Scripts.Service;
 using UnityEngine;
 
 namespace Assets.Scripts.Interactions.Definitions

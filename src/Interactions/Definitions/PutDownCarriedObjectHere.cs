@@ -1,5 +1,6 @@
 namespace Assets.Scripts.Interactions.Definitions
 {
+    using Assets.Scripts.Service;
     using Assets.Scripts.Components.Postures;
     using System.Collections;
     using UnityEngine;

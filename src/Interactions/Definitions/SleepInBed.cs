@@ -4,6 +4,7 @@ namespace Assets.Scripts.Interactions.Definitions
     using Assets.Scripts.Components.Motives;
     using Assets.Scripts.Components.Postures;
     using Assets.Scripts.Service;
+    using Assets.Scripts.Service.DateTime;
     using System.Collections;
     using UnityEngine;
 

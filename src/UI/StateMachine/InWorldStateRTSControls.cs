@@ -1,6 +1,5 @@
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Autonomy;
-using Assets.Scripts.Components.Interfaces;
 using Assets.Scripts.Interactions;
 using Assets.Scripts.Service;
 using Assets.Scripts.UI.Widgets;
@@ -400,7 +399,7 @@ namespace Assets.Scripts.UI.StateMachine
 					{
 						Services.UI.ConsumeDoubleClick();
 						GameObject obj = Services.CharacterManager.GetCharacter(hitObjectId);
-						Professions.ProfessionType profession = obj
+						Components.Professions.ProfessionType profession = obj
 							.GetComponent<ProfessionComponent>()
 							.CurrentProfessionType;
 						Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);

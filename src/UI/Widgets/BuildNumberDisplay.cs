@@ -1,4 +1,4 @@
-using Assets.Scripts.Utils;
+using static Assets.Scripts.Service.Utils;
 using TMPro;
 using UnityEngine;
 

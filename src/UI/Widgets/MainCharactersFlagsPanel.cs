@@ -4,7 +4,6 @@ using Assets.Scripts.Components.Catalog;
 using Assets.Scripts.Components.CharacterDescription;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Events;
-using Assets.Scripts.Service.Ui;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Components;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Events;
-using Assets.Scripts.Service.Ui;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Components;
-using Assets.Scripts.Interactions.Interactables;
 using Assets.Scripts.Service;
 using Assets.Scripts.Service.Events;
 using Assets.Scripts.UI.StateMachine;

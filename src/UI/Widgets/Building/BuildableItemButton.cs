@@ -1,6 +1,5 @@
 using Assets.Scripts.Components;
 using Assets.Scripts.Interactions;
-using Assets.Scripts.Interactions.Interactables;
 using Assets.Scripts.Service;
 using UnityEngine;
 using UnityEngine.UI;
