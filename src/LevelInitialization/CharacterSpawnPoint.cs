@@ -68,6 +68,12 @@ namespace Assets.Scripts.LevelInitialization
 				}
 			}
 
+			// The leash centre is taken when the character wakes, i.e. at the spawn position.
+			if (SetLeash)
+			{
+				characterObject.AddComponent<LeashComponent>();
+			}
+
             characterObject.SetActive(true);
 
 			// ProfessionLevel of zero or less applies no level-ups.
