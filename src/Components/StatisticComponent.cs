@@ -99,10 +99,9 @@ namespace Assets.Scripts.Components
                     // Check if this stat hasn't already been added manually with AddStat
                     if (!mStatData.ContainsKey(InitialStats[i].Type))
                     {
-                        // Stats created here are not recalculated, so their Value stays 0 until
-                        // ApplyModifiers runs.
                         Stats.StatData statData = CreateStatDataForStatType(InitialStats[i].Type, InitialStats[i].BaseValue);
                         mStatData.Add(InitialStats[i].Type, statData);
+                        statData.Recalculate();
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace Assets.Scripts.Interactions
         //--------------------------------------------------
         // Properties
         //--------------------------------------------------
-        public  InteractionPriority Priority                        { get { return mPriority; } }
+        public  InteractionPriority Priority                        { get { return mData != null ? mData.Priority : mPriority; } }
         public  GameObject          Actor                           { get { return mActor; } }
         public  GameObject          Target                          { get { return mTarget; } }
         public  InteractionDefinition InteractionDefinition         { get { return mDefinition; } }

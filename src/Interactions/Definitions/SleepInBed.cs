@@ -47,9 +47,7 @@ namespace Assets.Scripts.Interactions.Definitions
             if (isAutonomous)
             {
                 var energyDeficit = energyMotive.MaxValueWithOverride - energyMotive.Value;
-                // Autonomous sleep needs a deficit of at least 10; the value is fixed here,
-                // separate from MinEnergyDeficitBeforeAutonomousSleep.
-                if (energyDeficit < 10f)
+                if (energyDeficit < MinEnergyDeficitBeforeAutonomousSleep)
                 {
                     return false;
                 }
@@ -111,8 +109,7 @@ namespace Assets.Scripts.Interactions.Definitions
                 // per minute.
                 mEnergyGainPerMinute = energyGain * (1f / (float)TimeConstants.kMinutesPerHour);
 
-                // The loop is capped by MaxSleepHours even for naps; MaxNapHours is not used here.
-                var maxSleepTime = def.MaxSleepHours * TimeConstants.kMinutesPerHour;
+                var maxSleepTime = (def.IsNap() ? def.MaxNapHours : def.MaxSleepHours) * TimeConstants.kMinutesPerHour;
 
                 yield return DoLoop(maxSleepTime,
                     ExitReason.SUCCESS | ExitReason.HIGHER_PRIORITY_NEXT,
