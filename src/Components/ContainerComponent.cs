@@ -35,12 +35,9 @@ namespace Assets.Scripts.Components
             Services.InventoryManager.RegisterContainer(gameObject);
         }
 
-        /// <summary>
-        /// Unregisters by instance id, while registration passed the GameObject.
-        /// </summary>
         private void OnDisable()
         {
-            Services.InventoryManager.UnRegisterContainer(GetInstanceID());
+            Services.InventoryManager.UnRegisterContainer(gameObject.GetInstanceID());
         }
     }
 }

@@ -265,14 +265,12 @@ namespace Assets.Scripts.Components
         /// </summary>
         /// <param name="objId">The object id.</param>
         /// <returns>Whether or not the object is known to be unreachable.</returns>
-        public bool IsUnreachable(int objId)
+        public bool IsUnreachable(long objId)
         {
-            // Ids passed here are widened from int to long, so objects whose ids exceed the int
-            // range cannot be queried or added.
             bool isUnreachable = mUnreachableObjectIds.Contains(objId);
             return isUnreachable;
         }
-        public void AddToUnreachableObjects(int objId)
+        public void AddToUnreachableObjects(long objId)
         {
             mUnreachableObjectIds.Add(objId);
         }

@@ -93,7 +93,7 @@ namespace Assets.Scripts.Interactions
 				}
 
 				var routingComponent = data.Actor.GetComponent<RoutingComponent>();
-				if (routingComponent != null && routingComponent.IsUnreachable(data.Target.GetInstanceID()))
+				if (routingComponent != null && routingComponent.IsUnreachable(Utils.GetObjectId(data.Target)))
 				{
 					return false;
 				}

@@ -27,7 +27,7 @@ namespace Assets.Scripts.Components.Routing
       return (destination.transform.position - actor.transform.position).sqrMagnitude;
     }
 
-    protected virtual float GetStopDistance(GameObject destination)
+    protected override float GetStopDistance(GameObject destination)
     {
       return 1.5f;
     }

@@ -146,6 +146,11 @@ namespace Assets.Scripts.Components.Routing
       return x_Dist.CompareTo(y_Dist);
     }
 
+    protected virtual float GetStopDistance(GameObject destination)
+    {
+      return 0.0f;
+    }
+
     //Routes to the next radial destination and returns whether it found one
     protected bool SelectNextRadialDestination()
     {
@@ -170,7 +175,7 @@ namespace Assets.Scripts.Components.Routing
         {
           ops |= RoutingComponent.RouteOptions.FAIL_IF_PARTIAL;
         }
-        mRoutingComponent.RouteToLocation(bestDestination, 0.0f, mCurrentRouteDestination, this, ops);
+        mRoutingComponent.RouteToLocation(bestDestination, GetStopDistance(mCurrentRouteDestination), mCurrentRouteDestination, this, ops);
         mRoutingComponent.SetDebugDestinationsToDraw(mDestinationsToTry, mFailedDestinations);
         return true;
       }
@@ -196,7 +201,7 @@ namespace Assets.Scripts.Components.Routing
           mCurrentDestinationIndex = mDestinationsToTry.Count;
           mRoutingComponent.SetDebugDestinationsToDraw(null, mFailedDestinations);
 
-          mRoutingComponent.AddToUnreachableObjects(mCurrentRouteDestination.GetInstanceID());
+          mRoutingComponent.AddToUnreachableObjects(Utils.GetObjectId(mCurrentRouteDestination));
           OnRouteStopped(RoutingComponent.RouteStopReason.CouldNotReachDestination);
         }
       }
