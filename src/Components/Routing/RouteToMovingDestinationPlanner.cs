@@ -35,7 +35,7 @@ namespace Assets.Scripts.Components.Routing
           mDestinationsToTry.Sort(this);
           var bestDestination = mDestinationsToTry[mCurrentDestinationIndex];
           // The target is updated in place, so the running route is not cancelled.
-          mRoutingComponent.UpdateDestinationWithoutCancellingRoute(mCurrentRouteDestination.transform.position);
+          mRoutingComponent.UpdateDestinationWithoutCancellingRoute(bestDestination);
         }
       }
       else if (distanceToDestination < mMaxRadius)

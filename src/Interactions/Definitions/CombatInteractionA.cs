@@ -341,7 +341,7 @@ namespace Assets.Scripts.Interactions.Definitions
 
                     if( strengthMod < 1 ) // Crappy hit
                     {
-                        outcome.DamageDone = Random.Range( 0, 1 );
+                        outcome.DamageDone = Random.Range( 0, 2 );
                     }
                     else
                     {
