@@ -140,9 +140,7 @@ namespace Assets.Scripts.Components
                 {
                     mPastProfessionData = new Dictionary<string, ProfessionInstanceData>();
                 }
-                // Add throws on a duplicate key. Rejoining a past profession does not remove its
-                // entry, so leaving it a second time would throw.
-                mPastProfessionData.Add( mCurrentProfession.Tuning.GetAssetPath(), mCurrentProfession );
+                mPastProfessionData[mCurrentProfession.Tuning.GetAssetPath()] = mCurrentProfession;
             }
 
             m_CurrentExperience = 0;
