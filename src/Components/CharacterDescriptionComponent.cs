@@ -160,6 +160,11 @@ namespace Assets.Scripts.Components
             }
             // Register to enable periodic updates to motive decay
             Services.AutonomyScheduler.RegisterPeriodicUpdate(this);
+            // Before the first Start the character is not known yet; Start registers it then.
+            if (m_IsSelectable && Services.CharacterManager.GetCharacter(Utils.GetObjectId(gameObject)) != null)
+            {
+                OnBecomeSelectable();
+            }
         }
 
         private void OnDisable()

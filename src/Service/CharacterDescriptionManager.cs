@@ -96,6 +96,11 @@ namespace Assets.Scripts.Service
                 return null;
             }
 
+            public void AddDescription(SimpleCharacterDescription description)
+            {
+                mSimpleCharacterDefinitions[description.Id] = description;
+            }
+
             /// <summary>
             /// Only drops the id from the random pool; the definition stays retrievable through
             /// GetDescription.
@@ -199,7 +204,7 @@ namespace Assets.Scripts.Service
                 {
                     //Generate something if nothing in list
                     SimpleCharacterDescription description = GenerateRandomCharacter(factionType, null);
-                    // The generated description is not stored here; only its id is returned.
+                    definedCharactersPair.AddDescription(description);
                     returnList.Add(description.Id);
                 }
             }
@@ -326,9 +331,7 @@ namespace Assets.Scripts.Service
         public void ClearSelectedList()
         {
             mSelectedList.Clear();
-            // Zero is never in the cleared set, so ChangeFocus leaves mSelectedFocus unchanged
-            // here; IsFocus can keep returning true for the old id.
-            ChangeFocus(0);
+            mSelectedFocus = 0;
             Services.EventsManager.TriggerDelayedEvent(GlobalEventType.kCharacterSelectChanged);
         }
 

@@ -340,6 +340,11 @@ namespace Assets.Scripts.UI.StateMachine
 			{
 				this.mDraggedFrames++;
 			}
+			else if (leftButtonUp && this.mDraggedFrames <= 1)
+			{
+				// A quick click is not a drag.
+				this.mDraggedFrames = -1;
+			}
 			// if the right button down, save the location of the raycast point
 			if (rightButtonDown)
 			{
