@@ -132,6 +132,12 @@ namespace UnityEngine
             copy = value;
             if (type.IsValueType || type == typeof(string))
             {
+                // A [Serializable] struct of the game's own may hold Object references to remap.
+                Type valueType = value?.GetType();
+                if (valueType != null && depth < kMaxDepth && IsGameType(valueType) && !valueType.IsPrimitive && !valueType.IsEnum && valueType.Namespace != "UnityEngine")
+                {
+                    CopyFields(value, value, map, depth + 1);
+                }
                 return true;
             }
             if (typeof(Object).IsAssignableFrom(type))
@@ -186,8 +192,12 @@ namespace UnityEngine
         // A [Serializable] class of the game's or the stand-in's own (the runtime's types, delegates included, are not).
         static bool IsSerializableClass(Type type)
         {
-            return type.IsClass && !type.IsAbstract && (type.Attributes & TypeAttributes.Serializable) != 0
-                && !typeof(Delegate).IsAssignableFrom(type) && !(type.Namespace ?? "").StartsWith("System");
+            return type.IsClass && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type) && IsGameType(type);
+        }
+
+        static bool IsGameType(Type type)
+        {
+            return (type.Attributes & TypeAttributes.Serializable) != 0 && !(type.Namespace ?? "").StartsWith("System");
         }
     }
 }

@@ -152,14 +152,17 @@ namespace UnityEngine
                 component.mDestroying = true;
                 RefreshComponent(component);
             }
+            // Every OnDestroy runs while the sibling components can still be found.
             foreach (Component component in components)
             {
                 if (component.mAwakeCalled)
                 {
                     Send(component, "OnDestroy");
                 }
-                // Removed while still alive: List.Remove uses Equals, for which two destroyed objects are equal.
-                component.gameObject?.mComponents.Remove(component);
+            }
+            foreach (Component component in components)
+            {
+                component.gameObject?.mComponents.RemoveAll(c => ReferenceEquals(c, component));
                 component.mDestroyed = true;
             }
             if (target is GameObject destroyedRoot)

@@ -104,8 +104,14 @@ namespace UnityEngine
         public T[] GetComponents<T>() => mComponents.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 
         /// <summary>Depth first over this object and its children, skipping inactive objects unless includeInactive.</summary>
+        /// <summary>The object's own components count even while it is inactive; its children's only when active.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            T own = GetComponent<T>();
+            if (own != null)
+            {
+                return own;
+            }
             T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default;
         }
