@@ -1,0 +1,39 @@
+// Shared test helper: the game started and driven through the example host's commands.
+using System.IO;
+using Assets.Scripts.UI.Widgets;
+using Example;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    public static class TestGame
+    {
+        /// <summary>The game at its title screen; frames of 0.1 s keep the tests short.</summary>
+        public static GameDriver Title()
+        {
+            var game = new GameDriver(TextWriter.Null) { FrameTime = 0.1f };
+            game.Start();
+            return game;
+        }
+
+        /// <summary>The level, entered from the title screen as a player does: point at its button and click.</summary>
+        public static GameDriver Level()
+        {
+            GameDriver game = Title();
+            game.Execute("point " + Find<LevelDefinition>().name);
+            game.Execute("click");
+            game.Step(2);
+            return game;
+        }
+
+        public static T Find<T>() where T : Object
+        {
+            return Object.FindObjectOfType<T>();
+        }
+
+        public static T[] FindAll<T>() where T : Object
+        {
+            return Object.FindObjectsOfType<T>();
+        }
+    }
+}
