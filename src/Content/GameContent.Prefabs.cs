@@ -342,6 +342,8 @@ namespace Assets.Scripts.Content
             loot.LootTable = Loot(sGold, 1);
             loot.ExperienceGains = new[] { new ProfessionFloatPair { Profession = ProfessionType.None, Value = 50f } };
             loot.PoplarityGain = 5f;
+            // Bandits hidden in the fog of war stay still.
+            sBanditCharacter.CanonicalInstance.GetComponent<AutonomyComponent>().DisableInFogOfWar = true;
 
             // Applicants accepted into the town come from this spawn point (never placed in a scene).
             sApplicantSpawner = ContentUtil.Prefab("ApplicantSpawner").AddComponent<CharacterSpawnPoint>();

@@ -1,4 +1,5 @@
-// Stand-in for the "Fog of War" asset (namespace FoW): keeps a fog texture; nothing reveals or covers fog.
+// Stand-in for the "Fog of War" asset (namespace FoW): keeps a fog texture and renders it into the
+// texture it is handed; nothing in the project reveals or covers fog, so it stays clear.
 using UnityEngine;
 
 namespace FoW
@@ -18,6 +19,12 @@ namespace FoW
         {
             // A new texture is clear: fog value 0 everywhere.
             fogTexture = new Texture2D(mapResolution, mapResolution);
+        }
+
+        // Renders the fog into the texture it was handed, as the asset does each frame.
+        private void Update()
+        {
+            RenderedFogTexture?.SetPixels32(fogTexture.GetPixels32());
         }
 
         // The fog value (0 clear, 255 complete fog) is the alpha of the texel under the position.

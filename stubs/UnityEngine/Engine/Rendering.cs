@@ -130,6 +130,11 @@ namespace UnityEngine
         {
             return (Color32[])mPixels.Clone();
         }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            colors.CopyTo(mPixels, 0);
+        }
     }
 
     public class RenderTexture : Texture

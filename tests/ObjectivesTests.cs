@@ -1,0 +1,159 @@
+// Issue 18: objectives and game over (J31), fog of war (J34), the event bus (J13), localization
+// (J46) and the test data classes (J51).
+using System.Linq;
+using Assets.Scripts.AutoTest;
+using Assets.Scripts.Components;
+using Assets.Scripts.Components.Catalog;
+using Assets.Scripts.Service;
+using Assets.Scripts.Service.Events;
+using Assets.Scripts.UI.Widgets;
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using static Game.Tests.TestGame;
+
+namespace Game.Tests
+{
+    public class ObjectivesTests
+    {
+        /// <summary>Counts the global events its object receives.</summary>
+        private class EventProbe : MonoBehaviour, IGlobalEventHandler
+        {
+            public int Received;
+
+            public void OnEvent(GlobalEventType eventType, BaseEventData eventData)
+            {
+                Received++;
+            }
+        }
+
+        [Fact]
+        public void Objectives_TickWhenTheirEventFires()
+        {
+            using GameDriver game = Level();
+            ObjectiveListItem popularity = FindAll<ObjectiveListItem>().Single(item => item.Label.text.Contains("popularity"));
+            Assert.False(popularity.ToggleObject.isOn);
+
+            Services.Town.ChangePopularity(Services.Town.MaxPopularity);
+            Assert.True(popularity.ToggleObject.isOn);
+
+            Services.Town.ChangePopularity(-Services.Town.MaxPopularity);
+            Assert.False(popularity.ToggleObject.isOn);
+            Assert.True(Services.Objectives.GetObjectives().Single(tracker => tracker.Tuning.LocalizedName.Contains("popularity")).HasEverBeenMet);
+        }
+
+        [Fact]
+        public void DaysRunOut_ShowTheGameOverScreen_ThenTheTitleScreen()
+        {
+            using GameDriver game = Level();
+            game.FrameTime = 1f;
+            Services.DateTime.RealTimeToGameTimeMultiplier *= 10f;
+            TMPro.TextMeshProUGUI daysText = GameDriver.Find("TimeRemainingText", true).GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.Equal("Days Remaining: " + Services.Objectives.DaysToComplete, daysText.text);
+
+            while (Services.DateTime.GetFormattedDate().Days < 1)
+            {
+                game.Step(1);
+            }
+            Assert.Equal("Days Remaining: " + (Services.Objectives.DaysToComplete - 1), daysText.text);
+
+            GameOverScreen gameOver = FindAll<Canvas>().Select(canvas => canvas.transform.Find("GameOverScreen")).First(t => t != null).GetComponent<GameOverScreen>();
+            while (!gameOver.gameObject.activeSelf)
+            {
+                game.Step(1);
+            }
+            Assert.Equal(0, Services.Objectives.DaysToComplete - Services.DateTime.GetFormattedDate().Days);
+            game.Wait(gameOver.SecondsToWaitBeforeFadeOut + 2f);
+            Assert.Equal("TitleScreen", GameDriver.SceneName());
+        }
+
+        [Fact]
+        public void FogOfWar_ReachesTheVolumetricFog_AndHidesWhatItCovers()
+        {
+            using GameDriver game = Level();
+            var fog = Find<FoW.FogOfWar>();
+            Color32[] covered = Enumerable.Repeat(new Color32(0, 0, 0, 255), fog.fogTexture.width * fog.fogTexture.height).ToArray();
+            fog.fogTexture.SetPixels32(covered);
+            game.Step(2);
+            Assert.Equal(covered, Find<VolumetricFogAndMist.VolumetricFog>().fogOfWarTextureData);
+
+            // Hovering a covered character shows nothing of it.
+            game.Execute("point Ada");
+            game.Execute("click");
+            game.Execute("point Bandit");
+            Assert.Null(GameDriver.Find("HoverNameText", true));
+
+            // Nobody starts a fight with a bandit it cannot see, not even a fighter beside it.
+            GameObject bandit = GameDriver.Find("Bandit");
+            GameObject squire = FindAll<ProfessionComponent>().First(p => p.CurrentProfession.Tuning.ProfType != Assets.Scripts.Components.Professions.ProfessionType.GenericEnemy
+                && Utils.CanPerformActivity(p.gameObject, Assets.Scripts.Components.Professions.ProfessionActivity.Fight)).gameObject;
+            squire.transform.position = bandit.transform.position + new Vector3(2f, 0f, 0f);
+            game.Wait(10f);
+            Assert.DoesNotContain(FindAll<InteractionQueueComponent>(), queue => queue.CurrentVisibleInteraction?.Target == bandit || queue.CurrentVisibleInteraction?.Actor == bandit);
+        }
+
+        [Fact]
+        public void EventBus_DeliversImmediateAndOnceDelayedEvents_ToActiveListenersOnly()
+        {
+            using GameDriver game = Level();
+            var probe = new GameObject("Probe").AddComponent<EventProbe>();
+            Services.EventsManager.AddListener(GlobalEventType.kObjectSelectChanged, probe.gameObject);
+
+            Services.EventsManager.TriggerEvent(GlobalEventType.kObjectSelectChanged, null);
+            Assert.Equal(1, probe.Received);
+
+            Services.EventsManager.TriggerDelayedEvent(GlobalEventType.kObjectSelectChanged);
+            Services.EventsManager.TriggerDelayedEvent(GlobalEventType.kObjectSelectChanged);
+            Assert.Equal(1, probe.Received);
+            game.Step(1);
+            Assert.Equal(2, probe.Received);
+
+            probe.gameObject.SetActive(false);
+            Services.EventsManager.TriggerEvent(GlobalEventType.kObjectSelectChanged, null);
+            Assert.Equal(2, probe.Received);
+        }
+
+        [Fact]
+        public void InteractionNames_ShowTheTargetsName()
+        {
+            using GameDriver game = Level();
+            game.Execute("point Ada");
+            game.Execute("click");
+            game.Execute("point Tree1");
+            game.Execute("rclick");
+            game.Step(2);
+            string tree = Services.Catalog.GetCatalog(GameDriver.Find("Tree1")).LocalizedName;
+            Assert.Contains("Harvest " + tree, GameDriver.Find("InteractionNameText", true).GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void LocalizeString_FillsIndexedNames_AndDropsWhatItCannotRead()
+        {
+            using GameDriver game = Level();
+            GameObject ada = GameDriver.Find("Ada");
+            Assert.Equal("Ada meets Bob.", Services.Localization.LocalizeString("{0.Name} meets {1.Name}.", ada, "Bob"));
+            Assert.Equal("Hi  and abc", Services.Localization.LocalizeString("Hi {2.Name} and {abc}", ada, "Bob"));
+        }
+
+        [Fact]
+        public void TestDataClasses_AddToTheInventory_AndSetUpNamedObjects()
+        {
+            using GameDriver game = Level();
+            CatalogData tree = Services.Catalog.GetCatalog(GameDriver.Find("Tree1"));
+            CatalogData food = Services.InventoryManager.GetCanonicalsInInventory(InventoryItemType.FOOD).First().Key;
+            int before = Services.InventoryManager.GetCount(food);
+
+            new TestAddToInventory { Catalog = food, Count = 3 }.AddToInventory();
+            Assert.Equal(before + 3, Services.InventoryManager.GetCount(food));
+
+            GameObject spawned = new TestSetUpObject { DesiredName = "Tree9", Catalog = tree, Position = new Vector3(5f, 0f, 20f), Rotation = new Vector3(0f, 90f, 0f) }.Spawn();
+            game.Step(1);
+            Assert.Same(spawned, GameDriver.Find("Tree9"));
+            Assert.Equal(new Vector3(5f, 0f, 20f), spawned.transform.position);
+            Assert.Equal(90f, spawned.transform.eulerAngles.y, 3);
+            Assert.Same(tree, Services.Catalog.GetCatalog(spawned));
+            Assert.Empty(game.Errors);
+        }
+    }
+}
