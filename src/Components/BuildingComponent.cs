@@ -50,6 +50,12 @@ namespace Assets.Scripts.Components
         public float ProgressPerConstructLoop = 10f;
 
         /// <summary>
+        /// How many townsfolk the finished building houses: completion adds it to the town's
+        /// population limit, again on every load, as the limit is not saved.
+        /// </summary>
+        public int Housing;
+
+        /// <summary>
         /// Object ids of spawned furniture, persisted so a restore can re-find and re-parent them
         /// instead of spawning new ones.
         /// </summary>
@@ -301,6 +307,7 @@ namespace Assets.Scripts.Components
             // Lets sibling components react; for example, ContainerComponent enables itself here.
             SendMessage("OnBuildingCompleted", null, SendMessageOptions.DontRequireReceiver);
             Services.InventoryManager.RegisterBuilding(this);
+            Services.Town.ModifyPopulationLimit(Housing);
         }
 
         private void PlaceFurniture()

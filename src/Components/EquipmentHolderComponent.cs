@@ -131,6 +131,8 @@ namespace Assets.Scripts.Components
                 else
                 {
                     Services.InventoryManager.AddGameObject(equippedItemInstance);
+                    // Counted in the inventory, it leaves the wearer.
+                    Utils.DestroyObjectSafe(equippedItemInstance);
                 }
             }
         }

@@ -218,6 +218,8 @@ namespace Assets.Scripts.Content
             sStorage = Building("Storage", "Storage", 5, 0, new[] { Cost(InventoryItemType.WOOD, 5) }, sShowStorage, sEatFromStorage, sPutInThisStorage);
             TemplateOf(sStorage).AddComponent<ContainerComponent>();
             sHouse = Building("House", "House", 10, 0, new[] { Cost(InventoryItemType.WOOD, 8), Cost(InventoryItemType.STONE, 2) });
+            // Room for 8: the town of 6 can take in 2 applicants.
+            TemplateOf(sHouse).GetComponent<BuildingComponent>().Housing = 8;
             TemplateOf(sHouse).GetComponent<BuildingComponent>().InstalledFurniture.Add(new BuildingComponent.FurnitureLocationData { Catalog = sBed, Position = new Vector3(0f, 0f, 3f) });
             sShop = Building("Shop", "Shop", 15, 120, new[] { Cost(InventoryItemType.WOOD, 10), Cost(InventoryItemType.STONE, 5) }, sShowShop);
             sShowShop.AllTrades = new[]

@@ -41,8 +41,8 @@ namespace Assets.Scripts.Service
         [PersistedField]
         public List<int> CurrentApplicants = new List<int>();
         /// <summary>
-        /// Not saved, and starts at 0. No applicant can be accepted until ModifyPopulationLimit
-        /// raises it.
+        /// Not saved, and starts at 0: each finished building adds its Housing on every load
+        /// (BuildingComponent.OnCompleted).
         /// </summary>
         private int mPopulationLimit = 0;
 

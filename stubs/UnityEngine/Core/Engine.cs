@@ -293,11 +293,15 @@ namespace UnityEngine
         {
             Building = false;
             WakeSuspended = 0;
-            foreach (GameObject go in Objects.ToArray())
+            // Scene objects go before the prefab assets, which outlive every scene in Unity.
+            foreach (bool prefabAssets in new[] { false, true })
             {
-                if (go.transform.parent == null)
+                foreach (GameObject go in Objects.ToArray())
                 {
-                    DestroyNow(go);
+                    if (go.transform.parent == null && go.mIsPrefabAsset == prefabAssets)
+                    {
+                        DestroyNow(go);
+                    }
                 }
             }
             Objects.Clear();
