@@ -24,11 +24,11 @@ namespace Example
         public const string Help =
             "Commands:\n" +
             "  wait <seconds> | frames <n>        advance time\n" +
-            "  point <object name> | point <x> <z> move the mouse to an object (world or UI) or a world spot\n" +
+            "  point <object name> | point <x> <z> move the mouse to an object (world or UI; name#2: the second of that name) or a world spot\n" +
             "  click | rclick | dclick            left, right or double click where the mouse is\n" +
             "  drag <x1> <z1> <x2> <z2>           drag a selection box between two world spots\n" +
             "  hold <key> | release <key> | press <key>   keys: Shift, Tab, Escape...\n" +
-            "  menu <object name> <menu item>     call a [ContextMenu] item (object or component name)\n" +
+            "  menu <object name> <menu item>     call a [ContextMenu] item (scene object, prefab asset or component name)\n" +
             "  screen                             UI texts, selected characters, world objects\n" +
             "  saves | load <n> | delete <n>      list, load or delete save games\n" +
             "  help | quit";
@@ -62,6 +62,7 @@ namespace Example
         public void Start()
         {
             Host.Reset();
+            Services.IsShuttingDown = false; // a fresh start of the game (an earlier game in this process may have quit)
             GameContent.Register();
             SceneManager.LoadScene("TitleScreen");
             Step(1);
@@ -123,7 +124,7 @@ namespace Example
                     case "load": Load(int.Parse(words[1])); break;
                     case "delete": GlobalGameData.Instance.DeleteSaveFile(Save(int.Parse(words[1])).FolderName); Saves(); break;
                     case "help": mOutput.WriteLine(Help); break;
-                    case "quit": Application.Quit(); Host.Step(FrameTime); break;
+                    case "quit": Application.Quit(); break;
                     default: mOutput.WriteLine("Unknown command; type 'help'."); break;
                 }
             }
@@ -133,17 +134,29 @@ namespace Example
             }
             if (Host.QuitRequested)
             {
+                // The frame the game quit in ends as in Unity: with OnApplicationQuit, before anything is destroyed.
+                Host.Step(FrameTime);
                 mOutput.WriteLine("The game has quit.");
             }
             return !Host.QuitRequested;
         }
 
-        /// <summary>An active scene object by name (or, for characters, full name): world objects unless ui.</summary>
+        /// <summary>
+        /// An active scene object by name (or, for characters, full name): world objects unless ui.
+        /// "name#n" is the n-th of the objects that share the name (pooled buttons, menu items).
+        /// </summary>
         public static GameObject Find(string name, bool ui = false)
         {
+            int mark = name.LastIndexOf('#');
+            int skip = 0;
+            if (mark > 0 && int.TryParse(name.Substring(mark + 1), out int n) && n > 0)
+            {
+                skip = n - 1;
+                name = name.Substring(0, mark);
+            }
             return UnityEngine.Object.FindObjectsOfType<Transform>()
                 .Where(t => (t is RectTransform) == ui && (t.name == name || DisplayName(t.gameObject) == name))
-                .Select(t => t.gameObject).FirstOrDefault();
+                .Select(t => t.gameObject).Skip(skip).FirstOrDefault();
         }
 
         /// <summary>The name of the loaded scene (objects kept across loads aside).</summary>
@@ -188,6 +201,8 @@ namespace Example
         private void Point(string name, Vector3 spot)
         {
             GameObject ui = name == null ? null : Find(name, true);
+            // An unknown name leaves the mouse where it is.
+            GameObject target = ui != null || name == null ? null : Find(name) ?? throw new ArgumentException("no active object named " + name);
             if (ui != mPointedUI)
             {
                 Deliver(mPointedUI, ExecuteEvents.pointerExitHandler);
@@ -200,9 +215,8 @@ namespace Example
             }
             if (ui == null)
             {
-                if (name != null)
+                if (target != null)
                 {
-                    GameObject target = Find(name) ?? throw new ArgumentException("no active object named " + name);
                     Collider collider = target.GetComponent<Collider>();
                     spot = collider != null && collider.enabled ? collider.bounds.center : target.transform.position;
                 }
@@ -273,7 +287,8 @@ namespace Example
             {
                 string name = string.Join(" ", words, 1, split - 1);
                 string item = string.Join(" ", words, split, words.Length - split);
-                foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                // Scene objects first, then the prefab assets (as the editor offers both).
+                foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>().Concat(Host.PrefabAssets.Select(prefab => prefab.transform)))
                 {
                     foreach (MonoBehaviour component in t.GetComponents<MonoBehaviour>())
                     {

@@ -30,6 +30,8 @@ namespace Assets.Scripts.UI.Widgets.Inventory {
       Services.EventsManager.AddListener(GlobalEventType.kSelectableCharacterAdded, gameObject);
       Services.EventsManager.AddListener(GlobalEventType.kSelectableCharacterRemoved, gameObject);
       Services.EventsManager.AddListener(GlobalEventType.kPopulationLimitChanged, gameObject);
+      // A character leaves its faction in OnDestroy, after kSelectableCharacterRemoved was raised.
+      Services.EventsManager.AddListener(GlobalEventType.kFactionMemberChanged, gameObject);
 
       UpdateCells();
     }
