@@ -163,6 +163,21 @@ namespace Assets.Scripts.Components
             }
         }
 
+        /// <summary>
+        /// The alarm queue is not saved, so the saved handle points at nothing: a restored farm
+        /// that waits on growth arms its alarm again, for the whole wait of its next phase.
+        /// </summary>
+        private void OnRestore()
+        {
+            UpdatePlots();
+            if (mGrowthPhaseAlarm != 0)
+            {
+                mGrowthPhaseAlarm = Services.AlarmService.AddAlarm(gameObject, "GrowthAlarm",
+                    UseDebugGrowthTime ? 0.5f : mSelectedCrop.GetGrowthPhaseData(CurrentGrowthPhase + 1).HoursTillNextPhase,
+                        OnGrowthPhaseFinished);
+            }
+        }
+
         public GameObject GetCurrentTendObject()
         {
             // Throws if Plots has no children, since the index is only wrapped after tending.

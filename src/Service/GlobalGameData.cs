@@ -188,7 +188,7 @@ namespace Assets.Scripts.Service
                     if (currentLevelData != null)
                     {
                         string currentFileName = ConvertLevelNameToFileName(Services.Persistence.LevelName);
-                        mCurrentLevelsData[currentFileName] = currentLevelData;
+                        mCurrentLevelsData[currentFileName] = CopyForLoading(currentLevelData);
                         mCurrentSaveMetaData.CurrentlyActiveLevelName = Services.Persistence.LevelName;
                     }
                 }
@@ -229,10 +229,31 @@ namespace Assets.Scripts.Service
 
             if (mCurrentLevelsData.TryGetValue(fileName, out ret))
             {
-                return ret;
+                return CopyForLoading(ret);
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// A copy through the save's own serialization, ready for loading (OnLoad run), as a save
+        /// read from disk is: the data kept here and the level's live objects never share the
+        /// lists and objects of their fields, so play after a save (or a load) does not change it.
+        /// </summary>
+        private static LevelSaveData CopyForLoading(LevelSaveData data)
+        {
+            BinaryFormatter bf = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.Persistence));
+            PersistenceSurrogateSelector psurrogate = new PersistenceSurrogateSelector();
+            psurrogate.AddSurrogate(typeof(ITuningDefinition), bf.Context, new TuningDefinitionSerializationSurrogate());
+            bf.SurrogateSelector = psurrogate;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bf.Serialize(stream, data);
+                stream.Position = 0;
+                LevelSaveData copy = (LevelSaveData)bf.Deserialize(stream);
+                copy.OnLoad();
+                return copy;
+            }
         }
 
         void OnApplicationQuit()
