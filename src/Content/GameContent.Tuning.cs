@@ -190,7 +190,9 @@ namespace Assets.Scripts.Content
             buff.MotiveToSolve = motiveToSolve;
             buff.AutoSolveForMotiveOnApply = motiveToSolve != Motive.UNKNOWN;
             buff.ExpireTimeInMinutes = expireMinutes;
-            buff.ReAddAction = BuffDefinition.ReAddActionType.REFRESH_TIME;
+            // A refresh restarts the expiry from now, so a buff that never expires is not refreshed
+            // (it would expire at once when its motive band re-adds it).
+            buff.ReAddAction = expireMinutes > 0 ? BuffDefinition.ReAddActionType.REFRESH_TIME : BuffDefinition.ReAddActionType.NONE;
             buff.ThoughtBalloonWeight = 50f;
             return buff;
         }
