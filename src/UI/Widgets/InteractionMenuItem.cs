@@ -21,8 +21,7 @@ namespace Assets.Scripts.UI.Widgets {
     private int mTooltipId;
 
     protected override void Awake() {
-      // Calls base.Start, not base.Awake, from the Awake override.
-      base.Start();
+      base.Awake();
 
       // The prefab must have children named Icon and Overlay with Image components.
       mIcon = transform.Find("Icon").GetComponent<Image>();
