@@ -45,7 +45,9 @@ namespace Assets.Scripts.Components.PlaceableObject
                 bc.SetAsVisualizer();
             }
 
-            ChangeMaterial(GlobalGameData.Tuning.ValidPlacementTransparent);
+            // Matches mValidPlacement (false until an Update finds a free spot), so a ghost that
+            // starts over a blocked spot shows as invalid.
+            ChangeMaterial(GlobalGameData.Tuning.InvalidPlacement);
 
             mPlacementStarted = true;
         }
