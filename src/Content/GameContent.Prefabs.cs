@@ -319,11 +319,12 @@ namespace Assets.Scripts.Content
             GameObject model = Child(template, "Model");
             description.Model = model;
             Animator animator = model.AddComponent<Animator>();
-            foreach (int eventId in new[] { 101, 105 })
+            // The swing event sits on the attack state only, so one swing fires it once.
+            foreach (var (eventId, state) in new[] { (101, "Attack_OneShot"), (105, "Chat_OneShot") })
             {
                 AnimEventTrigger trigger = ScriptableObject.CreateInstance<AnimEventTrigger>();
                 trigger.EventId = eventId;
-                animator.AddBehaviour(trigger);
+                animator.AddBehaviour(trigger, state);
             }
             EquipmentHolderComponent equipment = template.AddComponent<EquipmentHolderComponent>();
             equipment.OutfitRenderer = model.AddComponent<SkinnedMeshRenderer>();

@@ -250,6 +250,27 @@ namespace Assets.Scripts.Interactions.Definitions
             }
 
             /// <summary>
+            /// An attack that ends before its swing was rolled (the chase failed or was called off,
+            /// or the target may no longer be attacked) ends the fight for the attacker: it leaves
+            /// its combat situation, which ends once one member is left. When either side is dying
+            /// the situation is left to Die, which first shares the experience among its members.
+            /// </summary>
+            protected override void OnExit()
+            {
+                base.OnExit();
+                if( mAttackOutcome == null && IsAlive( Actor ) && IsAlive( Target ) )
+                {
+                    Services.Combat.RemoveFromCombat( Actor );
+                }
+            }
+
+            private static bool IsAlive( GameObject character )
+            {
+                var motives = character != null ? character.GetComponent<MotiveComponent>() : null;
+                return motives != null && motives.GetMotiveData( Motive.HEALTH ).Value > 0.0f;
+            }
+
+            /// <summary>
             /// The target can respond if it can fight, or if it has no visible interaction running.
             /// </summary>
             private bool CanTargetRespond()

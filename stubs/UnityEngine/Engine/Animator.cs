@@ -28,8 +28,8 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    // Play enters any named state, which lasts kStateLength seconds of scaled time; every attached
-    // behaviour gets the callbacks of every state. Triggers read true until the next animator update.
+    // Play enters any named state, which lasts kStateLength seconds of scaled time; a behaviour gets
+    // the callbacks of the state it sits on (or of every state). Triggers read true until the next animator update.
     public class Animator : Behaviour
     {
         private const float kStateLength = 0.5f;
@@ -39,6 +39,8 @@ namespace UnityEngine
         // After Instantiate these are the prefab's, until OwnBehaviours gives this animator its own copies.
         [SerializeField] private List<StateMachineBehaviour> m_Behaviours = new List<StateMachineBehaviour>();
         private bool mOwnsBehaviours;
+        // The state each behaviour sits on, by index; null for every state.
+        [SerializeField] private List<string> m_BehaviourStates = new List<string>();
 
         private readonly Dictionary<string, int> mIntegers = new Dictionary<string, int>();
         private readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
@@ -79,11 +81,12 @@ namespace UnityEngine
             return m_Behaviours.OfType<T>().ToArray();
         }
 
-        // Stand-in only: attaches a behaviour (in Unity they sit on the controller's states).
-        public void AddBehaviour(StateMachineBehaviour behaviour)
+        // Stand-in only: attaches a behaviour to a state, or to every state (in Unity they sit on the controller's states).
+        public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null)
         {
             OwnBehaviours();
             m_Behaviours.Add(behaviour);
+            m_BehaviourStates.Add(stateName);
         }
 
         internal override void EngineUpdate()
@@ -98,35 +101,40 @@ namespace UnityEngine
             {
                 if (mCurrentState != null)
                 {
-                    Notify((behaviour, info) => behaviour.OnStateExit(this, info, 0));
+                    Notify(mCurrentState, (behaviour, info) => behaviour.OnStateExit(this, info, 0));
                 }
                 mCurrentState = mPendingState;
                 mPendingState = null;
                 mNormalizedTime = 0f;
-                Notify((behaviour, info) => behaviour.OnStateEnter(this, info, 0));
+                Notify(mCurrentState, (behaviour, info) => behaviour.OnStateEnter(this, info, 0));
             }
             else if (mCurrentState != null)
             {
                 mNormalizedTime = Mathf.Min(1f, mNormalizedTime + Time.deltaTime / kStateLength);
                 if (mNormalizedTime < 1f)
                 {
-                    Notify((behaviour, info) => behaviour.OnStateUpdate(this, info, 0));
+                    Notify(mCurrentState, (behaviour, info) => behaviour.OnStateUpdate(this, info, 0));
                 }
                 else
                 {
+                    string ended = mCurrentState;
                     mCurrentState = null;
-                    Notify((behaviour, info) => behaviour.OnStateExit(this, info, 0));
+                    Notify(ended, (behaviour, info) => behaviour.OnStateExit(this, info, 0));
                 }
             }
         }
 
-        private void Notify(Action<StateMachineBehaviour, AnimatorStateInfo> callback)
+        private void Notify(string state, Action<StateMachineBehaviour, AnimatorStateInfo> callback)
         {
             OwnBehaviours();
             AnimatorStateInfo info = new AnimatorStateInfo(mNormalizedTime);
-            foreach (StateMachineBehaviour behaviour in m_Behaviours.ToArray())
+            StateMachineBehaviour[] behaviours = m_Behaviours.ToArray();
+            for (int i = 0; i < behaviours.Length; i++)
             {
-                callback(behaviour, info);
+                if (i >= m_BehaviourStates.Count || m_BehaviourStates[i] == null || m_BehaviourStates[i] == state)
+                {
+                    callback(behaviours[i], info);
+                }
             }
         }
 
