@@ -11,8 +11,8 @@ namespace Assets.Scripts.Components
     /// <summary>
     /// Runs an actor's interactions one at a time, highest priority first (first come first served
     /// among equals). The head interaction first runs any posture transitions it needs, then its
-    /// Run() as a coroutine on the actor, checked every frame for a pending exception and for
-    /// ShouldRun(). A higher-priority arrival asks the running one to end with
+    /// Run() as a coroutine on the actor, checked every frame for a pending exception and a
+    /// destroyed actor or target. A higher-priority arrival asks the running one to end with
     /// HIGHER_PRIORITY_NEXT; the interaction notices that itself. While the queue is empty the
     /// actor's autonomy is told so, after the finished interaction's tuned wait.
     /// </summary>
@@ -160,20 +160,15 @@ namespace Assets.Scripts.Components
         }
 
         /// <summary>
-        /// Stops the running interaction when its reference was destroyed or when it may no
-        /// longer run. Returns false while it goes on.
+        /// Stops the running interaction when its reference, actor or target was destroyed.
+        /// Returns false while it goes on. Test() gates the start only (ShouldRun, before RUNNING):
+        /// a running social changes what its own Test reads (the target's queue, its profession).
         /// </summary>
         private bool StopIfInvalid(Interaction interaction)
         {
-            if (interaction.GetPendingException() != null)
+            if (interaction.GetPendingException() != null || !interaction.Data.IsStillValid())
             {
                 interaction.AddExitReason(Interaction.ExitReason.TARGET_DESTROYED);
-            }
-            else if (!interaction.ShouldRun())
-            {
-                interaction.AddExitReason(interaction.Data.IsStillValid()
-                    ? Interaction.ExitReason.GENERIC_FAILURE
-                    : Interaction.ExitReason.TARGET_DESTROYED);
             }
             else
             {

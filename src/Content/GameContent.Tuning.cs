@@ -162,9 +162,12 @@ namespace Assets.Scripts.Content
             SocialB listen = Def<SocialB>("Listen", "Listen to {1.Name}", Reserve.GENERIC);
             Chat chat = Def<Chat>("Chat", "Chat with {1.Name}", Reserve.GENERIC, Ad(Motive.SOCIALIZE, 1f, 30f));
             chat.SocialBDefinition = listen;
+            // Half an hour of game time (under 2 s) for the listener to stop and turn to the speaker.
+            chat.WaitForResponseTimeOutMinutes = 30;
             chat.Tuning.BuffAdditions = new[] { Band(Buff("GoodChat", "Had a nice chat", good, 10, Motive.UNKNOWN, 120), 100f) };
             AskToBecomeApprentice ask = Def<AskToBecomeApprentice>("AskToBecomeApprentice", "Take {1.Name} as apprentice", Reserve.GENERIC, Ad(Motive.SOCIALIZE, 0.5f, 10f));
             ask.SocialBDefinition = listen;
+            ask.WaitForResponseTimeOutMinutes = 30;
             CombatInteractionA attack = Def<CombatInteractionA>("Attack", "Attack {1.Name}", Reserve.GENERIC, Ad(Motive.BE_ENEMY_UNIT, 1f));
             attack.CombatBDefinition = Def<CombatInteractionB>("Defend", "Defend against {1.Name}", Reserve.GENERIC);
             attack.CombatBDefinition.RetaliateInteraction = attack;
@@ -272,7 +275,7 @@ namespace Assets.Scripts.Content
             sArchitect = Profession("Architect", "Architect", ProfessionType.Architect, gatherer | ProfessionActivity.Build, sWorkMotive);
             sArchitect.LinkedProfession = sApprentice;
             sArchitect.KnownRecipes = new[] { Known(sStorage, 0), Known(sHouse, 0), Known(sShop, 1) };
-            sApprentice.KnownRecipes = new[] { Known(sStorage, 0) };
+            sApprentice.KnownRecipes = new[] { Known(sStorage, 0), Known(sHouse, 1) };
             sSquire = Profession("Squire", "Squire", ProfessionType.Squire, ProfessionActivity.StockGatherables | ProfessionActivity.Fight, sWorkMotive, sFightMotive);
             sSquire.InitialEquipment = new[] { sSword, sTunic };
             sSquire.AlwaysDisplayHandEquipment = true;

@@ -89,7 +89,9 @@ namespace Assets.Scripts.LevelInitialization
 				var simpleDesc = Services.CharacterManager.GetSimpleCharacterDescription(characterDescription.Faction, LinkApprenticeToId);
 				if (simpleDesc != null)
 				{
-					var masterChar = Services.CharacterManager.GetCharacter(simpleDesc.ObjectId);
+					// Found through the object manager: a master spawned in the same pass joins the
+					// character manager only at its Start, a frame later.
+					var masterChar = Services.ObjectManager.GetObject(simpleDesc.ObjectId);
 					if (masterChar != null)
 					{
 						var masterProfComponent = masterChar.GetComponent<ProfessionComponent>();

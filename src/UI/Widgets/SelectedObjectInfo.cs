@@ -188,6 +188,7 @@ namespace Assets.Scripts.UI.Widgets
 			{
 				button.onClick.AddListener(OnStatIncreaseButtonClicked);
 			}
+			m_ChangeProfessionButton.onClick.AddListener(OnChangeProfessionButtonClicked);
 			
 			mDisplayedCharacter = Services.CharacterManager.GetFocusedSelectedCharacter();
 			DisplaySelectedCharacter();
@@ -199,6 +200,17 @@ namespace Assets.Scripts.UI.Widgets
 			// frame.
 			mDisplayedCharacter = Services.CharacterManager.GetFocusedSelectedCharacter();
 			DisplaySelectedCharacter();
+		}
+
+		/// <summary>
+		/// Opens the dialog of profession tokens in the inventory for the displayed character.
+		/// </summary>
+		public void OnChangeProfessionButtonClicked()
+		{
+			if (mDisplayedCharacter != null)
+			{
+				Services.UI.ShowDialog(new Dialog.SelectProfessionTokenDialogController(mDisplayedCharacter));
+			}
 		}
 
 		/// <summary>
