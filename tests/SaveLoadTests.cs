@@ -41,6 +41,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Load_TheBanditKeepsItsLeash()
+        {
+            Vector3 center;
+            using (GameDriver game = Level())
+            {
+                GameObject bandit = GameDriver.Find("Bandit");
+                center = bandit.GetComponent<LeashComponent>().GetLeashCenter();
+                bandit.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+                bandit.transform.position = center + new Vector3(5f, 0f, 0f);
+                game.Execute("menu GlobalGameData Save Game");
+            }
+            using (GameDriver game = Title())
+            {
+                game.Execute("load 1");
+                LeashComponent leash = GameDriver.Find("Bandit").GetComponent<LeashComponent>();
+                Assert.Equal(center, leash.GetLeashCenter());
+                Assert.False(leash.IsWithinLeash(center + new Vector3(leash.LeashRadius + 1f, 0f, 0f)));
+            }
+        }
+
+        [Fact]
         public void Load_TheTitleScreenResumesTheSavedLevelWithItsState()
         {
             (string, float)[] state;

@@ -1,25 +1,30 @@
+using Assets.Scripts.Service.Persistence;
 using UnityEngine;
 
 namespace Assets.Scripts.Components
 {
     /// <summary>
     /// Keeps a character near where it came into the world: the leash centre is its position
-    /// when it wakes.
+    /// when it first wakes, and a save keeps it.
     /// </summary>
-    public class LeashComponent : MonoBehaviour
+    public class LeashComponent : MonoBehaviour, IPersistable
     {
         public float LeashRadius = 20f;
 
-        private Vector3 mLeashCenter;
+        [PersistedField]
+        private SerializedVector mLeashCenter;
 
         private void Awake()
         {
-            mLeashCenter = transform.position;
+            if (mLeashCenter == null)
+            {
+                mLeashCenter = new SerializedVector(transform.position);
+            }
         }
 
         public Vector3 GetLeashCenter()
         {
-            return mLeashCenter;
+            return mLeashCenter.GetUnityVector();
         }
 
         public bool IsWithinLeash()
@@ -29,7 +34,7 @@ namespace Assets.Scripts.Components
 
         public bool IsWithinLeash(Vector3 position)
         {
-            return Vector3.Distance(mLeashCenter, position) <= LeashRadius;
+            return Vector3.Distance(GetLeashCenter(), position) <= LeashRadius;
         }
     }
 }

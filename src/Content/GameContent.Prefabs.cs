@@ -347,6 +347,8 @@ namespace Assets.Scripts.Content
             loot.PoplarityGain = 5f;
             // Bandits hidden in the fog of war stay still.
             sBanditCharacter.CanonicalInstance.GetComponent<AutonomyComponent>().DisableInFogOfWar = true;
+            // Its spawn point leashes it; the prefab carries the leash so that a load restores it.
+            sBanditCharacter.CanonicalInstance.AddComponent<LeashComponent>();
 
             // Applicants accepted into the town come from this spawn point (never placed in a scene).
             sApplicantSpawner = ContentUtil.Prefab("ApplicantSpawner").AddComponent<CharacterSpawnPoint>();

@@ -71,7 +71,7 @@ namespace Assets.Scripts.LevelInitialization
 			// The leash centre is taken when the character wakes, i.e. at the spawn position.
 			if (SetLeash)
 			{
-				characterObject.AddComponent<LeashComponent>();
+				Utils.GetOrAddComponent<LeashComponent>(characterObject);
 			}
 
             characterObject.SetActive(true);
