@@ -202,6 +202,10 @@ namespace Game.Tests
             BuildableItemButton shop = GameDriver.Find(Shop, true).GetComponent<BuildableItemButton>();
             RecipeComponent recipe = Building("Shop").GetComponent<CatalogReferenceComponent>().Catalog.GetComponent<RecipeComponent>();
             Assert.True(shop.Overlay.gameObject.activeSelf && !profession.KnowsRecipe(recipe));
+            // No one starts a chat with Ada, and one going on ends first: a listener keeps listening
+            // until the speaker is done, which would hold the study back.
+            Quiet();
+            StepUntil(game, () => !(queue.CurrentVisibleInteraction?.InteractionDefinition is SocialA or SocialB));
 
             game.Execute("point " + Shop);
             game.Execute("click");
@@ -253,7 +257,9 @@ namespace Game.Tests
             StepUntil(game, () => !dying);
             Assert.Equal(popularity - 10, Services.Town.Popularity);
 
-            // Room for the misery until the deserter leaves.
+            // Room for the misery until the deserter leaves: with no one looking around for things to
+            // do (or chatting the deserter up), leaving is the deserter's choice before 0 is reached.
+            Quiet();
             Services.Town.ChangePopularity(Services.Town.MaxPopularity);
             popularity = Services.Town.Popularity;
             deserter.GetComponent<StatisticComponent>().GetStatData(StatisticComponent.StatType.MOOD).ChangeBaseValue(-200);

@@ -85,6 +85,8 @@ namespace Game.Tests
             GameObject apprentice = With("ArchitectApprentice").Single();
             GameObject campfire = GameDriver.Find("Campfire");
             GameObject[] villagers = With("Villager");
+            // No one else chats the four up, and after their chats they stay where they are.
+            Quiet();
             // A need sends two villagers to sit by the fire, which a chat may interrupt (eating may not).
             foreach (GameObject sitter in new[] { villagers[0], villagers[1] })
             {

@@ -44,15 +44,6 @@ namespace Game.Tests
 
         private static Interaction Doing(GameObject actor) => actor.GetComponent<InteractionQueueComponent>().CurrentVisibleInteraction;
 
-        // The other characters look for nothing to do, so they take nothing from the actor.
-        private static void Quiet(GameObject actor)
-        {
-            foreach (AutonomyComponent autonomy in FindAll<AutonomyComponent>().Where(autonomy => autonomy.gameObject != actor))
-            {
-                autonomy.AutonomyPingRadius = 0f;
-            }
-        }
-
         private static GameObject PickUpPile(GameDriver game, GameObject ada)
         {
             GameObject pile = Obj("Wood pile");
@@ -119,6 +110,7 @@ namespace Game.Tests
         {
             using GameDriver game = Level();
             GameObject ada = Select(game, p => GameDriver.DisplayName(p.gameObject) == "Ada");
+            Quiet(ada); // no one else comes for the pile and stands in front of Ada for the right click
             GameObject pile = PickUpPile(game, ada);
             Assert.Same(ada.transform.Find("CarrySlot"), pile.transform.parent);
             Assert.Equal(Utils.Layers.IgnoreRaycast, pile.layer);

@@ -1,5 +1,7 @@
 // Shared test helper: the game started and driven through the example host's commands.
 using System.IO;
+using System.Linq;
+using Assets.Scripts.Components;
 using Assets.Scripts.UI.Widgets;
 using Example;
 using UnityEngine;
@@ -24,6 +26,15 @@ namespace Game.Tests
             game.Execute("click");
             game.Step(2);
             return game;
+        }
+
+        /// <summary>The characters (but those given) look for nothing around them to do, so on their own they approach no one.</summary>
+        public static void Quiet(params GameObject[] except)
+        {
+            foreach (AutonomyComponent autonomy in FindAll<AutonomyComponent>().Where(autonomy => !except.Contains(autonomy.gameObject)))
+            {
+                autonomy.AutonomyPingRadius = 0f;
+            }
         }
 
         public static T Find<T>() where T : Object
