@@ -45,10 +45,18 @@ namespace Game.Tests
         }
 
         /// <summary>The player's order: select the actor, right-click the target and, when the radial menu opens, click the item of T.</summary>
-        static void Order<T>(GameDriver game, GameObject actor, string target) where T : InteractionDefinition
+        static void Order<T>(GameDriver game, GameObject actor, string target, GameObject ally = null) where T : InteractionDefinition
         {
             game.Execute("point " + GameDriver.DisplayName(actor));
             game.Execute("click");
+            if (ally != null)
+            {
+                game.Wait(0.5f); // no double click
+                game.Execute("point " + GameDriver.DisplayName(ally));
+                game.Execute("hold Shift");
+                game.Execute("click");
+                game.Execute("release Shift");
+            }
             game.Execute("point " + target);
             game.Execute("rclick");
             FieldInfo defData = typeof(InteractionMenuItem).GetField("mDefData", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -258,6 +266,47 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CombatSituation_TwoAlliesLeaveTheFightWhenTheEnemyDiesOrTheFightBreaksOff()
+        {
+            foreach (bool killed in new[] { true, false })
+            {
+                using GameDriver game = Level();
+                GameObject squire = Squire(), ada = GameDriver.Find("Ada"), bandit = Bandit();
+                Quiet(bandit);
+                squire.transform.position = new Vector3(24f, 0f, 19f);
+                ada.transform.position = new Vector3(21f, 0f, 22f);
+                // Hurt, so that their health has room to regenerate.
+                foreach (GameObject ally in new[] { squire, ada })
+                {
+                    ally.GetComponent<MotiveComponent>().GetMotiveData(Motive.HEALTH).ChangeValue(-5f);
+                }
+
+                // The host's own frame, so that no one walks out from under the pointer between the clicks.
+                game.FrameTime = 1f / 50f;
+                Order<CombatInteractionA>(game, squire, "Bandit", ada);
+                game.FrameTime = 0.1f;
+                StepUntil(game, () => Services.Combat.GetCombatSituationMembers(Services.Combat.GetCombatSituation(bandit))?.Count() == 3);
+                if (killed)
+                {
+                    game.Execute("menu Bandit Change Motive");
+                }
+                else
+                {
+                    // Both run home, out of the bandit's leash; the bandit starts no fight of its own.
+                    bandit.GetComponent<AutonomyComponent>().enabled = false;
+                    game.Execute("point -5 -5");
+                    game.Execute("rclick");
+                }
+                LeashComponent leash = bandit.GetComponent<LeashComponent>();
+                StepUntil(game, () => !InCombat(squire) && !InCombat(ada) && (killed ? bandit == null : !InCombat(bandit) && !leash.IsWithinLeash(squire.transform.position) && !leash.IsWithinLeash(ada.transform.position)), 1500);
+                float[] health = { Health(squire), Health(ada) };
+                game.Wait(10f);
+                Assert.True(Health(squire) > health[0] && Health(ada) > health[1]);
+                Assert.Empty(game.Errors);
+            }
+        }
+
+        [Fact]
         public void AttackRolls_DodgeCriticalArmourAndWeakHits()
         {
             using GameDriver game = Level();
@@ -326,27 +375,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CombatSituations_JoinMergeAndEndWithOneMemberLeft()
+        public void CombatSituations_JoinMergeAndEndWhenNoTwoMembersMayFightEachOther()
         {
             using GameDriver game = Level();
             CombatManager combat = Services.Combat;
-            GameObject[] c = FindAll<CharacterDescriptionComponent>().Select(d => d.gameObject).Take(5).ToArray();
+            GameObject bandit = Bandit();
+            GameObject[] c = FindAll<CharacterDescriptionComponent>().Select(d => d.gameObject).Where(go => go != bandit).Take(4).ToArray();
 
-            int first = combat.GetOrStartCombatSituation(c[0], c[1]);
-            Assert.Equal(first, combat.GetOrStartCombatSituation(c[2], c[1]));
-            Assert.Equal(first, combat.GetOrStartCombatSituation(c[0], c[2]));
-            int second = combat.GetOrStartCombatSituation(c[3], c[4]);
+            int first = combat.GetOrStartCombatSituation(c[0], bandit);
+            Assert.Equal(first, combat.GetOrStartCombatSituation(c[1], bandit));
+            Assert.Equal(first, combat.GetOrStartCombatSituation(c[0], c[1]));
+            int second = combat.GetOrStartCombatSituation(c[2], c[3]);
             Assert.NotEqual(first, second);
-            Assert.Equal(second, combat.GetOrStartCombatSituation(c[3], c[0]));
+            Assert.Equal(second, combat.GetOrStartCombatSituation(c[2], c[0]));
             Assert.Equal(5, combat.GetCombatSituationMembers(second).Count());
-            Assert.All(c, member => Assert.Equal(second, combat.GetCombatSituation(member)));
+            Assert.All(c.Append(bandit), member => Assert.Equal(second, combat.GetCombatSituation(member)));
 
             combat.RemoveFromCombat(c[0]);
             Object.Destroy(c[1]);
-            combat.RemoveFromCombat(c[2]);
             game.Step(2);
-            Assert.Equal(2, combat.GetCombatSituationMembers(second).Count());
-            combat.RemoveFromCombat(c[3]);
+            Assert.Equal(3, combat.GetCombatSituationMembers(second).Count());
+            // Only townsfolk are left: friends do not fight each other.
+            combat.RemoveFromCombat(bandit);
             Assert.Null(combat.GetCombatSituationMembers(second));
             Assert.Empty(combat.GetMembersInCombat());
         }

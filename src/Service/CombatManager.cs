@@ -68,12 +68,29 @@ namespace Assets.Scripts.Service
                 mManager.mMemberToSituationMapping.Remove(memberId);
                 mMembers.Remove(memberId);
 
-                // A combat with one or zero members left ends automatically unless the caller
-                // suppresses it.
-                if (autoEndCombat && mMembers.Count <= 1)
+                // A combat in which no two members are left that may fight each other (one or
+                // zero members, or only friends) ends automatically unless the caller suppresses it.
+                if (autoEndCombat && !HasOpponents())
                 {
                     End();
                 }
+            }
+
+            private bool HasOpponents()
+            {
+                FactionManager factions = Services.Factions;
+                foreach (long a in mMembers.Keys)
+                {
+                    foreach (long b in mMembers.Keys)
+                    {
+                        if (factions.GetFactionReaction(factions.GetFaction(a), factions.GetFaction(b)) != FactionManager.FactionReaction.FRIENDLY)
+                        {
+                            return true;
+                        }
+                    }
+                }
+
+                return false;
             }
 
             public void Merge(CombatSituation other)

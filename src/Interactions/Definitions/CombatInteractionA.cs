@@ -251,14 +251,18 @@ namespace Assets.Scripts.Interactions.Definitions
 
             /// <summary>
             /// An attack that ends before its swing was rolled (the chase failed or was called off,
-            /// or the target may no longer be attacked) ends the fight for the attacker: it leaves
-            /// its combat situation, which ends once one member is left. When either side is dying
-            /// the situation is left to Die, which first shares the experience among its members.
+            /// or the target may no longer be attacked), or whose swing drew no response while the
+            /// target is not fighting this attacker (it is busy with someone or something else),
+            /// ends the fight for the attacker: it leaves its combat situation, which ends once no
+            /// two members are left to fight each other. When either side is dying the situation
+            /// is left to Die, which first shares the experience among its members.
             /// </summary>
             protected override void OnExit()
             {
                 base.OnExit();
-                if( mAttackOutcome == null && IsAlive( Actor ) && IsAlive( Target ) )
+                Interaction targetBusyWith = mTargetInteractionQueue != null ? mTargetInteractionQueue.CurrentVisibleInteraction : null;
+                bool unanswered = mPushedInteractionB == null && !( targetBusyWith is BaseCombatInteraction && targetBusyWith.Target == Actor );
+                if( ( mAttackOutcome == null || unanswered ) && IsAlive( Actor ) && IsAlive( Target ) )
                 {
                     Services.Combat.RemoveFromCombat( Actor );
                 }
