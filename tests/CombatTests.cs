@@ -219,7 +219,7 @@ namespace Game.Tests
         {
             using GameDriver game = Level();
             GameObject squire = Squire(), bandit = Bandit();
-            squire.transform.position = new Vector3(10f, 0f, 25f);
+            squire.transform.position = new Vector3(14f, 0f, 25f);
 
             Order<ChaseCharacter>(game, squire, "Bandit");
             // Past the first re-check the chase heads for a spot on the ring, not into the target.
@@ -240,6 +240,9 @@ namespace Game.Tests
             Assert.False(returnHome.Test(bandit, bandit, true));
             Assert.False(returnHome.Test(Squire(), Squire(), true));
 
+            // Out of its leash, where the squire, out of its reach, keeps the fog off it.
+            Quiet(bandit);
+            Squire().transform.position = new Vector3(58f, 0f, 25f);
             bandit.transform.position = new Vector3(55f, 0f, 25f);
             StepUntil(game, () => Current(bandit)?.InteractionDefinition == returnHome);
             // It walks back towards its spawn point, into the leash.
@@ -359,6 +362,7 @@ namespace Game.Tests
             Assert.False(attack.Test(squire, ada, false) || attack.Test(squire, squire, false));
             Assert.True(attack.Test(squire, bandit, false));
             squire.transform.position = kLeashCenter + new Vector3(-5f, 0f, 0f);
+            game.Step(1); // the fog clears around it
             Assert.True(attack.Test(bandit, squire, true));
             // Out of the bandit's leash, the squire may still be attacked by the player's order only.
             squire.transform.position = kLeashCenter + new Vector3(-25f, 0f, 0f);

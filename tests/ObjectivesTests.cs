@@ -69,28 +69,41 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FogOfWar_ReachesTheVolumetricFog_AndHidesWhatItCovers()
+        public void FogOfWar_CoversTheBanditUntilATownspersonComesNear()
         {
             using GameDriver game = Level();
+            GameObject bandit = GameDriver.Find("Bandit"), ada = GameDriver.Find("Ada");
+            Vector3 spot = bandit.transform.position;
+            System.Func<bool> offered = () => FindAll<InteractionMenuItem>().Length > 0 || ada.GetComponent<InteractionQueueComponent>().CurrentVisibleInteraction?.Target == bandit;
             var fog = Find<FoW.FogOfWar>();
-            Color32[] covered = Enumerable.Repeat(new Color32(0, 0, 0, 255), fog.fogTexture.width * fog.fogTexture.height).ToArray();
-            fog.fogTexture.SetPixels32(covered);
-            game.Step(2);
-            Assert.Equal(covered, Find<VolumetricFogAndMist.VolumetricFog>().fogOfWarTextureData);
+            Assert.True(fog.IsInCompleteFog(spot));
+            Assert.Equal(fog.fogTexture.GetPixels32(), Find<VolumetricFogAndMist.VolumetricFog>().fogOfWarTextureData);
 
-            // Hovering a covered character shows nothing of it.
+            // Covered: hovering shows nothing of it, a right click offers nothing, and it stays still.
             game.Execute("point Ada");
             game.Execute("click");
             game.Execute("point Bandit");
             Assert.Null(GameDriver.Find("HoverNameText", true));
-
-            // Nobody starts a fight with a bandit it cannot see, not even a fighter beside it.
-            GameObject bandit = GameDriver.Find("Bandit");
-            GameObject squire = FindAll<ProfessionComponent>().First(p => p.CurrentProfession.Tuning.ProfType != Assets.Scripts.Components.Professions.ProfessionType.GenericEnemy
-                && Utils.CanPerformActivity(p.gameObject, Assets.Scripts.Components.Professions.ProfessionActivity.Fight)).gameObject;
-            squire.transform.position = bandit.transform.position + new Vector3(2f, 0f, 0f);
+            game.Execute("rclick");
+            Assert.False(offered());
             game.Wait(10f);
-            Assert.DoesNotContain(FindAll<InteractionQueueComponent>(), queue => queue.CurrentVisibleInteraction?.Target == bandit || queue.CurrentVisibleInteraction?.Actor == bandit);
+            Assert.Equal(spot, bandit.transform.position);
+
+            // Ada goes near it: from then on it can be seen and attacked, and it moves again.
+            game.Execute("point 22 17");
+            game.Execute("rclick");
+            for (int i = 0; i < 600 && fog.IsInCompleteFog(spot); i++)
+            {
+                game.Step(1);
+            }
+            // The host's own frame, so that the bandit does not walk out from under the pointer.
+            game.FrameTime = 1f / 50f;
+            game.Execute("point Bandit");
+            Assert.Equal("Bandit", GameDriver.Find("HoverNameText", true).GetComponent<UnityEngine.UI.Text>().text);
+            game.Execute("rclick");
+            Assert.True(offered());
+            game.Wait(10f);
+            Assert.NotEqual(spot, bandit.transform.position);
         }
 
         [Fact]

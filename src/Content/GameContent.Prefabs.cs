@@ -340,6 +340,9 @@ namespace Assets.Scripts.Content
         {
             GameObject headline = BuildHeadline();
             sVillagerCharacter = Character("Townsperson", "Townsperson", FactionManager.FactionType.PLAYER, sCharacterMotives, PersistableParentType.PLAYER_CHARACTERS, headline);
+            // Townsfolk uncover the fog of war around them: the bandit's spot, far from the town,
+            // stays covered until someone walks up to it.
+            sVillagerCharacter.CanonicalInstance.AddComponent<FoW.FogOfWarUnit>().radius = 18f;
             sBanditCharacter = Character("BanditCharacter", "Bandit", FactionManager.FactionType.FOREST_NEUTRAL, sEnemyMotives, PersistableParentType.NPC_CHARACTERS, headline);
             LootComponent loot = sBanditCharacter.CanonicalInstance.AddComponent<LootComponent>();
             loot.LootTable = Loot(sGold, 1);
