@@ -80,6 +80,8 @@ namespace Game.Tests
             Assert.Equal(fog.fogTexture.GetPixels32(), Find<VolumetricFogAndMist.VolumetricFog>().fogOfWarTextureData);
 
             // Covered: hovering shows nothing of it, a right click offers nothing, and it stays still.
+            // The host's own frame, so that no one walks out from under the pointer.
+            game.FrameTime = 1f / 50f;
             game.Execute("point Ada");
             game.Execute("click");
             game.Execute("point Bandit");
@@ -92,12 +94,10 @@ namespace Game.Tests
             // Ada goes near it: from then on it can be seen and attacked, and it moves again.
             game.Execute("point 22 17");
             game.Execute("rclick");
-            for (int i = 0; i < 600 && fog.IsInCompleteFog(spot); i++)
+            for (int i = 0; i < 1000 && fog.IsInCompleteFog(spot); i++)
             {
                 game.Step(1);
             }
-            // The host's own frame, so that the bandit does not walk out from under the pointer.
-            game.FrameTime = 1f / 50f;
             game.Execute("point Bandit");
             Assert.Equal("Bandit", GameDriver.Find("HoverNameText", true).GetComponent<UnityEngine.UI.Text>().text);
             game.Execute("rclick");
