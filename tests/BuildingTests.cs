@@ -235,7 +235,15 @@ namespace Game.Tests
             Assert.Equal(ShadowCastingMode.ShadowsOnly, storage.BuildOrder[0].GetComponent<MeshRenderer>().shadowCastingMode);
             Assert.Equal(ShadowCastingMode.On, storage.BuildOrder[1].GetComponent<MeshRenderer>().shadowCastingMode);
             Assert.Equal(Utils.Layers.IgnoreRaycast, storage.gameObject.layer);
+            // A building with its walls down is still in the way of a new one.
+            game.Execute("point CharacterButton_0");
+            game.Execute("click");
+            Place(game, House, "10 -8");
+            Assert.True(Placing());
+            Assert.Single(FindAll<BuildingComponent>(), b => b.name == "House(Clone)");
+            game.Execute("press Escape");
 
+            game.Execute("point WallsUpToggle");
             game.Execute("click");
             Assert.True(Services.UI.WallsUp);
             Assert.Equal(ShadowCastingMode.On, storage.BuildOrder[0].GetComponent<MeshRenderer>().shadowCastingMode);

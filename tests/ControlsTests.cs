@@ -437,11 +437,13 @@ namespace Game.Tests
             using GameDriver game = Play();
             Assert.Equal("Build " + Utils.BuildInfo.Version, Text("BuildNumber"));
 
-            // The overlay shows the channel chosen in the inspector, once its text box is shown.
+            // The overlay shows the channel chosen in the inspector, once its text box is shown; every
+            // channel, shown or not, holds the text of one frame.
+            Do(game, "point Tree1", "frames 20");
             Services.UI.CurrentlyDisplayedDebuggerMessage = UIService.DebuggerMessageType.MOUSE_OVER_OBJECT;
             FindAll<Canvas>().Single(c => c.name == "DebugCanvas(Clone)").transform.Find("MousePointDebugger").gameObject.SetActive(true);
-            Do(game, "point Tree1", "frames 1");
-            Assert.Contains("Mouse Raycast hit Tree1", Text("MousePointDebugger"));
+            game.Execute("frames 1");
+            Assert.Equal(new[] { "", "Tree1 (UnityEngine.BoxCollider)<br>" }, Text("MousePointDebugger").Split("Mouse Raycast hit "));
 
             ProfessionComponent profession = Ada().GetComponent<ProfessionComponent>();
             int level = profession.CurrentProfession.Level, points = profession.StatPointsAvailable;

@@ -98,6 +98,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Load_TheSaveReplacesTheLevelsOfTheGamePlayedBefore()
+        {
+            using (GameDriver title = Title())
+            {
+                title.Execute("menu GlobalGameData Save Game"); // a save that holds no level
+            }
+            System.Threading.Thread.Sleep(1100); // save folders are named by the second
+
+            using GameDriver game = Level();
+            game.Execute("wait 3");
+            game.Execute("menu GlobalGameData Save Game");
+            game.Execute("load 2");
+            game.Execute("point " + Find<Assets.Scripts.UI.Widgets.LevelDefinition>().name);
+            game.Execute("click");
+            Assert.False(Services.Persistence.IsRestore);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
         public void GameOver_ResumesTheLevelAsLastSaved_NotAsLeft()
         {
             using GameDriver game = Level();

@@ -36,7 +36,10 @@ namespace Assets.Scripts.Components
         {
             foreach(PlacementBox pb in PlacementBlockers)
             {
-                Collider[] colliders = Physics.OverlapBox(pb.Center + pos, pb.Size / 2, rotation, Assets.Scripts.Service.Utils.LayersMasks.GameObject);
+                // Buildings whose walls are down sit on the Ignore Raycast layer; so does the
+                // placement ghost, whose obstacles are disabled.
+                Collider[] colliders = Physics.OverlapBox(pb.Center + pos, pb.Size / 2, rotation,
+                    Assets.Scripts.Service.Utils.LayersMasks.GameObject | 1 << Assets.Scripts.Service.Utils.Layers.IgnoreRaycast);
                 for(int i = 0; i < colliders.Length; ++i)
                 {
                     NavMeshObstacle nmo = colliders[i].GetComponent<NavMeshObstacle>();

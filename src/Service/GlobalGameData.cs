@@ -106,6 +106,8 @@ namespace Assets.Scripts.Service
             try
             {
                 mCurrentSaveFileDirectory = saveFolderName;
+                // The save's levels replace those of the game played before.
+                mCurrentLevelsData.Clear();
 
                 string[] savefiles = Directory.GetFiles(levelDir);
 

@@ -238,8 +238,8 @@ namespace Assets.Scripts.Service
             }
 
             string msg;
-            // Text is shown only for the chosen channel. Clearing it after each frame means the
-            // callers must add their text again every frame.
+            // Text is shown only for the chosen channel. Clearing every channel after each frame
+            // means the callers must add their text again every frame.
             if (this.mStoredDebuggerMessages.TryGetValue(this.CurrentlyDisplayedDebuggerMessage, out msg))
             {
                 this.mDebugTextBox.text = msg;
@@ -247,7 +247,7 @@ namespace Assets.Scripts.Service
 
             if(ClearDebuggerTextPerUpdate)
             {
-                this.mStoredDebuggerMessages[this.CurrentlyDisplayedDebuggerMessage] = string.Empty;
+                this.mStoredDebuggerMessages.Clear();
             }
 
             // A click resets the timer after the expiry check, so two clicks closer together than
