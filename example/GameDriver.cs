@@ -168,15 +168,11 @@ namespace Example
         public static string DisplayName(GameObject go)
         {
             var character = go.GetComponent<CharacterDescriptionComponent>();
-            try
-            {
-                return character != null ? character.FullName : go.name;
-            }
-            catch (NullReferenceException)
-            {
-                return go.name;
-            }
+            // A character template (a prefab asset) has no description yet.
+            return character != null && sCharacterDescription.GetValue(character) != null ? character.FullName : go.name;
         }
+
+        private static readonly FieldInfo sCharacterDescription = typeof(CharacterDescriptionComponent).GetField("mCharacterDef", BindingFlags.NonPublic | BindingFlags.Instance);
 
         private static bool IsNumber(string word) => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
 

@@ -34,7 +34,7 @@ namespace Game.Tests
         {
             GameDriver game = Level();
             game.FrameTime = 0.5f;
-            StepUntil(game, () => !GameDriver.Find("Wood pile"));
+            StepUntil(game, () => !GameDriver.Find("Wood pile"), 1000);
             game.FrameTime = 0.1f;
             game.Execute("point CharacterButton_0");
             game.Execute("click");
@@ -48,14 +48,6 @@ namespace Game.Tests
             game.Execute("point " + spot);
             game.Execute(rotate ? "press R" : "frames 1");
             game.Execute("click");
-        }
-
-        private static void StepUntil(GameDriver game, System.Func<bool> done)
-        {
-            for (int frame = 0; frame < 1000 && !done(); frame++)
-            {
-                game.Step(1);
-            }
         }
 
         private static BuildingComponent Building(string name) => FindAll<BuildingComponent>().SingleOrDefault(b => b.name == name);
@@ -94,7 +86,7 @@ namespace Game.Tests
             Assert.True(house.CanBeConstructed && Unbuilt(house.BuildOrder[0]));
             Assert.Equal(new[] { wood - 8, stone - 2 }, new[] { Count(Item.WOOD), Count(Item.STONE) });
             var queue = GameDriver.Find("Ada").GetComponent<InteractionQueueComponent>();
-            StepUntil(game, () => queue.CurrentVisibleInteraction?.InteractionDefinition is ConstructBuilding);
+            StepUntil(game, () => queue.CurrentVisibleInteraction?.InteractionDefinition is ConstructBuilding, 1000);
             Assert.Same(house.gameObject, queue.CurrentVisibleInteraction.Target);
             Assert.Empty(game.Errors);
         }
@@ -165,7 +157,7 @@ namespace Game.Tests
             Place(game, Storage, "-6 6");
             BuildingComponent storage = Building("Storage(Clone)");
             Assert.False(storage.GetComponent<ContainerComponent>().enabled);
-            StepUntil(game, storage.IsBuildingComplete);
+            StepUntil(game, storage.IsBuildingComplete, 1000);
             Assert.True(storage.GetComponent<ContainerComponent>().enabled);
             Assert.Contains(storage.gameObject, Services.InventoryManager.GetContainers());
             Assert.Empty(game.Errors);
@@ -205,7 +197,7 @@ namespace Game.Tests
             // No one starts a chat with Ada, and one going on ends first: a listener keeps listening
             // until the speaker is done, which would hold the study back.
             Quiet();
-            StepUntil(game, () => !(queue.CurrentVisibleInteraction?.InteractionDefinition is SocialA or SocialB));
+            StepUntil(game, () => !(queue.CurrentVisibleInteraction?.InteractionDefinition is SocialA or SocialB), 1000);
 
             game.Execute("point " + Shop);
             game.Execute("click");
@@ -213,7 +205,7 @@ namespace Game.Tests
             Assert.True(queue.HasInteraction(GlobalGameData.Tuning.LearnRecipe));
             long start = Services.DateTime.GameTicksElapsed;
             game.FrameTime = 0.5f;
-            StepUntil(game, () => profession.KnowsRecipe(recipe));
+            StepUntil(game, () => profession.KnowsRecipe(recipe), 1000);
 
             // 120 minutes at INTELLECT 4: 120 * 0.96.
             Assert.InRange((Services.DateTime.GameTicksElapsed - start) / 60000f, 115f, 135f);
@@ -262,7 +254,7 @@ namespace Game.Tests
 
             float popularity = Services.Town.Popularity;
             game.Execute("menu " + dying.FullName + " Change Motive");
-            StepUntil(game, () => !dying);
+            StepUntil(game, () => !dying, 1000);
             Assert.Equal(popularity - 10, Services.Town.Popularity);
 
             // Room for the misery until the deserter leaves: with no one looking around for things to

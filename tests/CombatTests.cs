@@ -70,15 +70,6 @@ namespace Game.Tests
             }
         }
 
-        static void StepUntil(GameDriver game, System.Func<bool> done, int frames = 300)
-        {
-            for (int i = 0; i < frames && !done(); i++)
-            {
-                game.Step(1);
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void Attack_EachSwingLandsOneHitAndTheDefenderFacesAndRetaliates()
         {
@@ -108,7 +99,7 @@ namespace Game.Tests
                     last = Health(bandit);
                 }
                 return drops.Count == 2;
-            });
+            }, 300);
 
             Assert.Equal(new[] { hit, hit }, drops);
             Assert.True(defended);
@@ -133,7 +124,7 @@ namespace Game.Tests
 
             Order<CombatInteractionA>(game, squire, "Bandit");
             Vector3 fell = Vector3.zero;
-            StepUntil(game, () => (fell = bandit != null ? bandit.transform.position : fell) != Vector3.zero && bandit == null);
+            StepUntil(game, () => (fell = bandit != null ? bandit.transform.position : fell) != Vector3.zero && bandit == null, 300);
 
             Assert.Equal(50f, Xp(squire));
             GameObject gold = GameDriver.Find("Gold(Clone)");
@@ -210,7 +201,7 @@ namespace Game.Tests
 
             Order<SeigeObject>(game, squire, "Bandit camp");
             Assert.IsType<SeigeObject>(Current(squire).InteractionDefinition);
-            StepUntil(game, () => camp == null);
+            StepUntil(game, () => camp == null, 300);
             Assert.Empty(game.Errors);
         }
 
@@ -226,7 +217,7 @@ namespace Game.Tests
             game.Step(5);
             Assert.IsType<ChaseCharacter>(Current(squire).InteractionDefinition);
             Assert.InRange(Vector3.Distance(squire.GetComponent<NavMeshAgent>().destination, bandit.transform.position), 0.9f, 5.1f);
-            StepUntil(game, () => Current(squire) == null || !(Current(squire).InteractionDefinition is ChaseCharacter));
+            StepUntil(game, () => Current(squire) == null || !(Current(squire).InteractionDefinition is ChaseCharacter), 300);
             Assert.InRange(Vector3.Distance(squire.transform.position, bandit.transform.position), 0.9f, 5.1f);
             Assert.Empty(game.Errors);
         }
@@ -244,9 +235,9 @@ namespace Game.Tests
             Quiet(bandit);
             Squire().transform.position = new Vector3(58f, 0f, 25f);
             bandit.transform.position = new Vector3(55f, 0f, 25f);
-            StepUntil(game, () => Current(bandit)?.InteractionDefinition == returnHome);
+            StepUntil(game, () => Current(bandit)?.InteractionDefinition == returnHome, 300);
             // It walks back towards its spawn point, into the leash.
-            StepUntil(game, () => bandit.GetComponent<LeashComponent>().IsWithinLeash());
+            StepUntil(game, () => bandit.GetComponent<LeashComponent>().IsWithinLeash(), 300);
             Assert.InRange(bandit.transform.position.x, 49f, 50.5f);
             Assert.Empty(game.Errors);
         }
@@ -258,7 +249,7 @@ namespace Game.Tests
             GameObject squire = Squire(), bandit = Bandit();
             squire.transform.position = new Vector3(24f, 0f, 19f);
             Order<CombatInteractionA>(game, squire, "Bandit");
-            StepUntil(game, () => InCombat(squire));
+            StepUntil(game, () => InCombat(squire), 300);
 
             // The squire runs home; the bandit gives up at the edge of its leash.
             game.Execute("point -5 -5");
@@ -288,7 +279,7 @@ namespace Game.Tests
                 game.FrameTime = 1f / 50f;
                 Order<CombatInteractionA>(game, squire, "Bandit", ada);
                 game.FrameTime = 0.1f;
-                StepUntil(game, () => Services.Combat.GetCombatSituationMembers(Services.Combat.GetCombatSituation(bandit))?.Count() == 3);
+                StepUntil(game, () => Services.Combat.GetCombatSituationMembers(Services.Combat.GetCombatSituation(bandit))?.Count() == 3, 300);
                 if (killed)
                 {
                     game.Execute("menu Bandit Change Motive");

@@ -62,22 +62,13 @@ namespace Game.Tests
         private static void Queue(string definition, GameObject actor, GameObject target, Priority priority = Priority.USER_DIRECTED) =>
             Tuning<InteractionDefinition>(definition).Queue(new List<InteractionData> { new InteractionData(actor, target, priority) });
 
-        private static bool WaitUntil(GameDriver game, Func<bool> done, int frames)
-        {
-            for (int i = 0; i < frames && !done(); i++)
-            {
-                game.Step(1);
-            }
-            return done();
-        }
-
         private static float Hours() => Services.DateTime.GameTicksElapsed / 3600000f;
 
         // The clock's tuned speed (game seconds per real second), raised until the hour of day is reached.
         private static void FastForwardTo(GameDriver game, float hour)
         {
             Services.DateTime.RealTimeToGameTimeMultiplier = 20000f;
-            WaitUntil(game, () => Math.Abs(Services.DateTime.GetHourOfDay() - hour) < 0.6f, 200);
+            StepUntil(game, () => Math.Abs(Services.DateTime.GetHourOfDay() - hour) < 0.6f, 200);
             Services.DateTime.RealTimeToGameTimeMultiplier = 1000f;
             game.Step(1);
         }
@@ -172,14 +163,14 @@ namespace Game.Tests
             SetNeed(pair[0], Motive.FOOD, 35f);
             SetNeed(pair[1], Motive.FOOD, 100f);
             var chosen = new string[2];
-            Assert.True(WaitUntil(game, () =>
+            StepUntil(game, () =>
             {
                 for (int i = 0; i < 2; i++)
                 {
                     chosen[i] = chosen[i] ?? (Current(pair[i])?.Priority == Priority.AUTONOMY ? Doing(pair[i]) : null);
                 }
                 return chosen.All(name => name != null);
-            }, 60));
+            }, 60);
             Assert.Equal("EatFromStorage", chosen[0]);
             Assert.NotEqual("EatFromStorage", chosen[1]);
         }
@@ -260,7 +251,7 @@ namespace Game.Tests
 
             game.Execute("point BuffButton(Clone)");
             game.Execute("click");
-            Assert.True(WaitUntil(game, () => Current(ada)?.Priority == Priority.FULFILL_NEEDS, 30));
+            StepUntil(game, () => Current(ada)?.Priority == Priority.FULFILL_NEEDS, 30);
             Assert.Equal("EatFromStorage", Doing(ada));
         }
 
@@ -286,7 +277,7 @@ namespace Game.Tests
             BuffComponent buffs = Ada().GetComponent<BuffComponent>();
             buffs.AddBuff(Buff("WellRested"));
             Services.DateTime.RealTimeToGameTimeMultiplier = 10000f;
-            Assert.True(WaitUntil(game, () => balloon.IsVisible, 300));
+            StepUntil(game, () => balloon.IsVisible, 300);
             Assert.Contains(balloon.IconRenderer.sprite, buffs.Buffs.Select(buff => buff.Definition.Icon));
         }
 
@@ -299,15 +290,15 @@ namespace Game.Tests
             Queue("EatFromStorage", ada, GameDriver.Find("Storage"));
 
             int stored = 0;
-            Assert.True(WaitUntil(game, () =>
+            StepUntil(game, () =>
             {
                 bool taken = CarryPosture.GetCarriedObject(ada) != null;
                 stored = taken ? stored : Services.InventoryManager.GetCount(InventoryItemType.FOOD);
                 return taken;
-            }, 300));
+            }, 300);
             GameObject food = CarryPosture.GetCarriedObject(ada);
             Assert.Equal(stored - 1, Services.InventoryManager.GetCount(InventoryItemType.FOOD));
-            Assert.True(WaitUntil(game, () => Need(ada, Motive.FOOD).Value > 80f, 50));
+            StepUntil(game, () => Need(ada, Motive.FOOD).Value > 80f, 50);
             Assert.True(food == null);
             Assert.Equal(PostureType.STANDING, ada.GetComponent<PostureComponent>().CurrentPosture.Tuning.PostureType);
             Assert.Empty(game.Errors);
@@ -323,13 +314,13 @@ namespace Game.Tests
             SetNeed(ada, Motive.ENERGY, 40f);
             Queue("SleepInBed", ada, bed);
 
-            Assert.True(WaitUntil(game, () => ada.transform.parent == bed.transform, 300));
+            StepUntil(game, () => ada.transform.parent == bed.transform, 300);
             Assert.Equal(PostureType.LYING_IN_BED, posture.CurrentPosture.Tuning.PostureType);
             Assert.Equal("Nap", Current(ada).GetLocalizedName());
             float start = Hours();
             float energy = Need(ada, Motive.ENERGY).Value;
 
-            Assert.True(WaitUntil(game, () => posture.CurrentPosture.Tuning.PostureType == PostureType.STANDING, 120));
+            StepUntil(game, () => posture.CurrentPosture.Tuning.PostureType == PostureType.STANDING, 120);
             Assert.InRange(Hours() - start, 1.95f, 2.2f);
             Assert.InRange(Need(ada, Motive.ENERGY).Value - energy, 16f, 19f);
             Assert.NotEqual(bed.transform, ada.transform.parent);
@@ -374,7 +365,7 @@ namespace Game.Tests
             Assert.Equal(Priority.MOTIVE_DISTRESS, Current(who).Priority);
             Assert.True(animator.GetBool("Asleep_b"));
 
-            Assert.True(WaitUntil(game, () => Doing(who) != "Collapse", 60));
+            StepUntil(game, () => Doing(who) != "Collapse", 60);
             Assert.False(animator.GetBool("Asleep_b"));
             Assert.InRange(Need(who, Motive.ENERGY).Value, 24f, 25f);
         }
@@ -388,11 +379,11 @@ namespace Game.Tests
             game.Execute("menu " + GameDriver.DisplayName(who) + " Change Motive");
             Assert.Equal("Die", Doing(who));
             Assert.True(who.GetComponentInChildren<Animator>().GetBool("Death_b"));
-            Assert.True(WaitUntil(game, () => who == null, 30));
+            StepUntil(game, () => who == null, 30);
             Assert.Equal(popularity - 10f, Services.Town.Popularity);
 
             game.Execute("menu Ada Change Motive");
-            Assert.True(WaitUntil(game, () => Ada() == null, 30));
+            StepUntil(game, () => Ada() == null, 30);
             Assert.Equal("Ada has died.", UIText("ReasonText"));
         }
 
@@ -418,12 +409,12 @@ namespace Game.Tests
             Assert.False(deserting.HasAnyExitReason);
 
             float popularity = 0f;
-            Assert.True(WaitUntil(game, () =>
+            StepUntil(game, () =>
             {
                 bool gone = who == null;
                 popularity = gone ? popularity : Services.Town.Popularity;
                 return gone;
-            }, 400));
+            }, 400);
             Assert.InRange(popularity - Services.Town.Popularity, 10f, 12f);
         }
 
@@ -441,8 +432,8 @@ namespace Game.Tests
                 Assert.Equal(hour > 18f ? 1f : 0f, Tuning<ViewObject>("SitByFire").GetScoreMultiplier(data));
                 SetNeed(who, Motive.RELAX, 40f);
                 Queue("SitByFire", who, campfire);
-                Assert.True(WaitUntil(game, () => Doing(who) == "SitByFire", 5));
-                Assert.True(WaitUntil(game, () => Doing(who) != "SitByFire", 150));
+                StepUntil(game, () => Doing(who) == "SitByFire", 5);
+                StepUntil(game, () => Doing(who) != "SitByFire", 150);
                 gains.Add(Need(who, Motive.RELAX).Value - 40f);
             }
             Assert.InRange(gains[0], -4f, 0f);

@@ -33,22 +33,13 @@ namespace Game.Tests
         private static void Command(GameObject actor, GameObject target, InteractionDefinition definition, Vector3? clicked = null) =>
             new InteractionDefData(definition, new InteractionData(actor, target, Interaction.InteractionPriority.USER_DIRECTED, clicked ?? target.transform.position)).QueueInteractionOnData();
 
-        private static bool Until(GameDriver game, Func<bool> done, float seconds = 20f)
-        {
-            for (float t = 0f; t < seconds && !done(); t += game.FrameTime)
-            {
-                game.Step(1);
-            }
-            return done();
-        }
-
         private static Interaction Doing(GameObject actor) => actor.GetComponent<InteractionQueueComponent>().CurrentVisibleInteraction;
 
         private static GameObject PickUpPile(GameDriver game, GameObject ada)
         {
             GameObject pile = Obj("Wood pile");
             Command(ada, pile, GlobalGameData.Tuning.PickUpInteraction);
-            Assert.True(Until(game, () => CarryPosture.IsCarryingTarget(ada, pile)));
+            StepUntil(game, () => CarryPosture.IsCarryingTarget(ada, pile), 200);
             return pile;
         }
 
@@ -70,17 +61,17 @@ namespace Game.Tests
             GameObject tree = Obj("Tree1");
             game.Execute("point Tree1");
             game.Execute("rclick");
-            Assert.True(Until(game, () => Doing(villager)?.InteractionDefinition is HarvestGatherableFromSource, 2f));
+            StepUntil(game, () => Doing(villager)?.InteractionDefinition is HarvestGatherableFromSource, 20);
 
-            Assert.True(Until(game, () => tree == null));
+            StepUntil(game, () => tree == null, 200);
             Assert.Equal(experience + 20f, villager.GetComponent<ProfessionComponent>().CurrentExperience);
             Assert.Contains(FindAll<CatalogReferenceComponent>(), item => item.name == "Wood(Clone)" && Vector3.Distance(item.transform.position, new Vector3(-12f, 0f, 8f)) <= 3.01f);
-            Assert.True(Until(game, () => Doing(villager)?.Target != null, 1f));
+            StepUntil(game, () => Doing(villager)?.Target != null, 10);
             Assert.Contains(Doing(villager).Target.name, new[] { "Tree2", "Tree3" });
 
             // The last tree near the click: the villager picks up what it dropped.
-            Assert.True(Until(game, () => Obj("Tree2") == null && Obj("Tree3") == null, 30f));
-            Assert.True(Until(game, () => CarryPosture.GetCarriedObject(villager)?.name == "Wood(Clone)", 5f));
+            StepUntil(game, () => Obj("Tree2") == null && Obj("Tree3") == null, 300);
+            StepUntil(game, () => CarryPosture.GetCarriedObject(villager)?.name == "Wood(Clone)", 50);
             Assert.Empty(game.Errors);
         }
 
@@ -95,11 +86,11 @@ namespace Game.Tests
             Command(ada, pile, GlobalGameData.Tuning.GatherItemInteraction);
 
             // 3 + 3 lie there; the limit is 5 stacks.
-            Assert.True(Until(game, () => Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage));
+            StepUntil(game, () => Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage, 200);
             Assert.Equal(5, CarryPosture.GetCarriedObject(ada).GetComponent<StackedGatherableComponent>().NumStacks);
-            Assert.True(Until(game, () => ada.GetComponent<NavMeshAgent>().stoppingDistance == 2f, 2f));
+            StepUntil(game, () => ada.GetComponent<NavMeshAgent>().stoppingDistance == 2f, 20);
 
-            Assert.True(Until(game, () => !CarryPosture.IsCarryingAnything(ada)));
+            StepUntil(game, () => !CarryPosture.IsCarryingAnything(ada), 200);
             Assert.Equal(before + 5, Wood);
             Assert.True(Vector3.Distance(ada.transform.position, Obj("Storage").transform.position) < 6f);
             Assert.Empty(game.Errors);
@@ -118,7 +109,7 @@ namespace Game.Tests
             game.Execute("point Ada");
             game.Execute("rclick");
 
-            Assert.True(Until(game, () => !CarryPosture.IsCarryingAnything(ada), 2f));
+            StepUntil(game, () => !CarryPosture.IsCarryingAnything(ada), 20);
             Assert.Equal(Utils.Layers.GameObject, pile.layer);
             Assert.Equal("GATHERABLES", pile.transform.parent.name);
             Assert.True(Vector3.Distance(ada.transform.position, pile.transform.position) < 1f);
@@ -132,7 +123,7 @@ namespace Game.Tests
             var spot = new Vector3(2f, 0f, -6f);
             Command(ada, terrain, Offered<PutDownCarriedObjectHere>(terrain), spot);
 
-            Assert.True(Until(game, () => !CarryPosture.IsCarryingAnything(ada)));
+            StepUntil(game, () => !CarryPosture.IsCarryingAnything(ada), 200);
             Assert.True(Vector3.Distance(spot, pile.transform.position) < 0.5f);
         }
 
@@ -146,7 +137,7 @@ namespace Game.Tests
             int before = Wood;
             Command(ada, storage, Offered<PutDownInThisStorage>(storage));
 
-            Assert.True(Until(game, () => pile == null));
+            StepUntil(game, () => pile == null, 200);
             Assert.False(CarryPosture.IsCarryingAnything(ada));
             Assert.Equal(before + 3, Wood);
             Assert.Equal(Wood.ToString(), Find<InventoryPanel>().GatherableCells.First(cell => cell.ItemType == InventoryItemType.WOOD).Cell.text);
@@ -165,7 +156,7 @@ namespace Game.Tests
             Assert.Equal(count + 1, FindAll<CharacterDescriptionComponent>().Length);
             Assert.IsType<GoToNearestStorage>(Doing(newcomer).InteractionDefinition);
 
-            Assert.True(Until(game, () => !(Doing(newcomer)?.InteractionDefinition is GoToNearestStorage), 30f));
+            StepUntil(game, () => !(Doing(newcomer)?.InteractionDefinition is GoToNearestStorage), 300);
             Assert.True(Vector3.Distance(newcomer.transform.position, Obj("Storage").transform.position) < 6f);
             Assert.Empty(game.Errors);
         }
@@ -216,7 +207,7 @@ namespace Game.Tests
 
             GameObject villager = FindAll<ProfessionComponent>().First(p => p.CurrentProfessionType == ProfessionType.Villager).gameObject;
             game.Execute("menu " + GameDriver.DisplayName(villager) + " Change Motive");
-            Assert.True(Until(game, () => villager == null));
+            StepUntil(game, () => villager == null, 200);
             Assert.Equal(population - 1 + "/" + Services.Town.PopulationLimit, panel.PopulationCellCountText.text);
         }
 
@@ -237,8 +228,8 @@ namespace Game.Tests
 
             // A gather still runs at the player's command, but nothing can store what it carries.
             Command(ada, pile, GlobalGameData.Tuning.GatherItemInteraction);
-            Assert.True(Until(game, () => Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage));
-            Assert.True(Until(game, () => !(Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage)));
+            StepUntil(game, () => Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage, 200);
+            StepUntil(game, () => !(Doing(ada)?.InteractionDefinition is PlaceCarriedItemInStorage), 200);
             Assert.True(CarryPosture.IsCarryingTarget(ada, pile));
         }
 

@@ -37,6 +37,16 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Steps one frame at a time until done holds, for at most the given frames, and asserts that it did.</summary>
+        public static void StepUntil(GameDriver game, System.Func<bool> done, int frames)
+        {
+            for (int i = 0; i < frames && !done(); i++)
+            {
+                game.Step(1);
+            }
+            Xunit.Assert.True(done());
+        }
+
         public static T Find<T>() where T : Object
         {
             return Object.FindObjectOfType<T>();

@@ -50,15 +50,6 @@ namespace Game.Tests
             }
         }
 
-        static void WaitUntil(GameDriver game, System.Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++)
-            {
-                game.Step(5);
-            }
-            Assert.True(done());
-        }
-
         // The clock runs ten times faster for a while.
         static void Hours(GameDriver game, float hours)
         {
@@ -197,7 +188,7 @@ namespace Game.Tests
             OnlyInTown(farmer);
             FarmComponent farm = Find<FarmComponent>();
             Run(game, "point " + Name(farmer), "click", "point Farm", "rclick");
-            WaitUntil(game, () => !farm.CanBeTended);
+            StepUntil(game, () => !farm.CanBeTended, 500);
             Assert.All(farm.Plots.Cast<Transform>(), plot => Assert.Equal("Seedlings", Shown(plot)));
 
             Hours(game, 4.5f);
@@ -205,7 +196,7 @@ namespace Game.Tests
             Assert.All(farm.Plots.Cast<Transform>(), plot => Assert.Equal("RipeWheat", Shown(plot)));
             int food = Count(InventoryItemType.FOOD);
             Run(game, "point Farm", "rclick");
-            WaitUntil(game, () => farm.CurrentGrowthPhase != 1);
+            StepUntil(game, () => farm.CurrentGrowthPhase != 1, 500);
             Assert.Equal(food + 8, Count(InventoryItemType.FOOD));
             Assert.Empty(game.Errors);
         }

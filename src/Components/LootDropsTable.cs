@@ -22,10 +22,6 @@ namespace Assets.Scripts.Components
         [System.Serializable]
         public class LootSet
         {
-            /// <summary>
-            /// Chance from 0 to 1 that this set drops anything at all.
-            /// </summary>
-            public float DropChance = 1f;
             public List<LootEntry> LootEntries = new List<LootEntry>();
         }
 
@@ -39,11 +35,6 @@ namespace Assets.Scripts.Components
             var drops = new Dictionary<CatalogData, int>();
             foreach (var lootSet in LootSets)
             {
-                if (lootSet.DropChance < 1f && Random.value >= lootSet.DropChance)
-                {
-                    continue;
-                }
-
                 var selector = new WeightedRandomSelector();
                 foreach (var lootEntry in lootSet.LootEntries)
                 {

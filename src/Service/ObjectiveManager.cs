@@ -70,7 +70,7 @@ namespace Assets.Scripts.Service
       {
         if (tracker.Tuning.UpdateOnEvent != GlobalEventType.kUnknown)
         {
-          // NONE means the tracker is never updated through events.
+          // kUnknown means the tracker is never updated through events.
           Services.EventsManager.AddListener(tracker.Tuning.UpdateOnEvent, gameObject);
         }
       }

@@ -12,12 +12,13 @@ namespace Assets.Scripts.Service
         private static Dictionary<string, GameObject> mPrefabs = new Dictionary<string, GameObject>();
 
         /// <summary>
-        /// Indexes every prefab asset whose root carries a named ResourceDBNameComponent.
+        /// Indexes every prefab asset under a Resources folder whose root carries a named
+        /// ResourceDBNameComponent.
         /// </summary>
         public static void Initialize()
         {
             mPrefabs.Clear();
-            foreach (GameObject prefab in Host.PrefabAssets)
+            foreach (GameObject prefab in Resources.LoadAll<GameObject>(""))
             {
                 var resourceName = prefab.GetComponent<ResourceDBNameComponent>();
                 if (resourceName != null && !string.IsNullOrEmpty(resourceName.ResourceName))

@@ -110,7 +110,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => Coroutine.StopAll(this, routine);
-        public void StopAllCoroutines() => Coroutine.StopAll(this, null);
     }
 
     public class ScriptableObject : Object

@@ -67,12 +67,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (!require.m_Type0.IsAbstract && GetComponent(require.m_Type0) == null)
                 {
-                    if (required != null && !required.IsAbstract && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
+                    AddComponent(require.m_Type0);
                 }
             }
             Component component = Attach(componentType);

@@ -45,12 +45,6 @@ namespace UnityEngine
             Vector3 low = min, high = max;
             return point.x >= low.x && point.x <= high.x && point.y >= low.y && point.y <= high.y && point.z >= low.z && point.z <= high.z;
         }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 low = min, high = max, otherLow = other.min, otherHigh = other.max;
-            return low.x <= otherHigh.x && high.x >= otherLow.x && low.y <= otherHigh.y && high.y >= otherLow.y && low.z <= otherHigh.z && high.z >= otherLow.z;
-        }
     }
 
     public struct Ray
@@ -63,8 +57,6 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
-
-        internal Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     /// <summary>The plane of the points p with Dot(normal, p) + distance == 0.</summary>

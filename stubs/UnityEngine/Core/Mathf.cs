@@ -22,15 +22,10 @@ namespace UnityEngine
         internal static float Max(float a, float b) => Math.Max(a, b);
     }
 
-    /// <summary>A seedable generator; Range over ints excludes max, over floats includes it.</summary>
+    /// <summary>Range over ints excludes max, over floats includes it.</summary>
     public static class Random
     {
-        static System.Random sGenerator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            sGenerator = new System.Random(seed);
-        }
+        static readonly System.Random sGenerator = new System.Random();
 
         public static float value => (float)sGenerator.NextDouble();
 

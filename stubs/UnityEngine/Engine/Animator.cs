@@ -13,27 +13,17 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal AnimatorStateInfo(float normalizedTime)
-        {
-            this.normalizedTime = normalizedTime;
-        }
-
-        public float normalizedTime { get; }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    // Play enters any named state, which lasts kStateLength seconds of scaled time; a behaviour gets
-    // the callbacks of the state it sits on (or of every state). Triggers read true until the next animator update.
+    // Play enters any named state on the animator's next update; a behaviour gets the enter callback
+    // of the state it sits on (or of every state). Triggers read true until the next animator update.
     public class Animator : Behaviour
     {
-        private const float kStateLength = 0.5f;
-
         public AnimatorCullingMode cullingMode;
 
         // After Instantiate these are the prefab's, until OwnBehaviours gives this animator its own copies.
@@ -47,13 +37,10 @@ namespace UnityEngine
         private readonly Dictionary<string, bool> mBools = new Dictionary<string, bool>();
         private readonly HashSet<string> mSetTriggers = new HashSet<string>();
         private string mPendingState;
-        private string mCurrentState;
-        private float mNormalizedTime;
 
         public void SetInteger(string name, int value) { mIntegers[name] = value; }
         public int GetInteger(string name) { return mIntegers.TryGetValue(name, out int value) ? value : 0; }
         public void SetFloat(string name, float value) { mFloats[name] = value; }
-        public float GetFloat(string name) { return mFloats.TryGetValue(name, out float value) ? value : 0f; }
         public void SetBool(string name, bool value) { mBools[name] = value; }
         public bool GetBool(string name) { return mBools.TryGetValue(name, out bool value) && value; }
 
@@ -61,12 +48,6 @@ namespace UnityEngine
         {
             mBools[name] = true;
             mSetTriggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            mBools[name] = false;
-            mSetTriggers.Remove(name);
         }
 
         // The state is entered on the animator's next update.
@@ -99,41 +80,16 @@ namespace UnityEngine
 
             if (mPendingState != null)
             {
-                if (mCurrentState != null)
-                {
-                    Notify(mCurrentState, (behaviour, info) => behaviour.OnStateExit(this, info, 0));
-                }
-                mCurrentState = mPendingState;
+                string state = mPendingState;
                 mPendingState = null;
-                mNormalizedTime = 0f;
-                Notify(mCurrentState, (behaviour, info) => behaviour.OnStateEnter(this, info, 0));
-            }
-            else if (mCurrentState != null)
-            {
-                mNormalizedTime = Mathf.Min(1f, mNormalizedTime + Time.deltaTime / kStateLength);
-                if (mNormalizedTime < 1f)
+                OwnBehaviours();
+                StateMachineBehaviour[] behaviours = m_Behaviours.ToArray();
+                for (int i = 0; i < behaviours.Length; i++)
                 {
-                    Notify(mCurrentState, (behaviour, info) => behaviour.OnStateUpdate(this, info, 0));
-                }
-                else
-                {
-                    string ended = mCurrentState;
-                    mCurrentState = null;
-                    Notify(ended, (behaviour, info) => behaviour.OnStateExit(this, info, 0));
-                }
-            }
-        }
-
-        private void Notify(string state, Action<StateMachineBehaviour, AnimatorStateInfo> callback)
-        {
-            OwnBehaviours();
-            AnimatorStateInfo info = new AnimatorStateInfo(mNormalizedTime);
-            StateMachineBehaviour[] behaviours = m_Behaviours.ToArray();
-            for (int i = 0; i < behaviours.Length; i++)
-            {
-                if (i >= m_BehaviourStates.Count || m_BehaviourStates[i] == null || m_BehaviourStates[i] == state)
-                {
-                    callback(behaviours[i], info);
+                    if (i >= m_BehaviourStates.Count || m_BehaviourStates[i] == null || m_BehaviourStates[i] == state)
+                    {
+                        behaviours[i].OnStateEnter(this, new AnimatorStateInfo(), 0);
+                    }
                 }
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity: AnimationCurve and Gradient, evaluated by linear interpolation between their keys.
+// Stand-in for Unity: AnimationCurve, evaluated by linear interpolation between its keys, and Gradient.
 using System;
 
 namespace UnityEngine
@@ -13,32 +13,6 @@ namespace UnityEngine
         {
             this.time = time;
             this.value = value;
-        }
-    }
-
-    [Serializable]
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-
-        public GradientColorKey(Color color, float time)
-        {
-            this.color = color;
-            this.time = time;
-        }
-    }
-
-    [Serializable]
-    public struct GradientAlphaKey
-    {
-        public float alpha;
-        public float time;
-
-        public GradientAlphaKey(float alpha, float time)
-        {
-            this.alpha = alpha;
-            this.time = time;
         }
     }
 
@@ -68,7 +42,7 @@ namespace UnityEngine
         }
 
         // The key at or before time, and how far time lies toward the next key (0 at either end).
-        internal static int Segment(int count, Func<int, float> timeAt, float time, out float fraction)
+        private static int Segment(int count, Func<int, float> timeAt, float time, out float fraction)
         {
             fraction = 0f;
             for (int i = 0; i + 1 < count; i++)
@@ -90,26 +64,10 @@ namespace UnityEngine
     [Serializable]
     public class Gradient
     {
-        public GradientColorKey[] colorKeys = new GradientColorKey[0];
-        public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
-
-        // Without keys a gradient is opaque white, as Unity's default one.
+        // Opaque white, as Unity's default gradient.
         public Color Evaluate(float time)
         {
-            Color color = Color.white;
-            if (colorKeys.Length > 0)
-            {
-                int index = AnimationCurve.Segment(colorKeys.Length, i => colorKeys[i].time, time, out float fraction);
-                Color from = colorKeys[index].color;
-                Color to = fraction > 0f ? colorKeys[index + 1].color : from;
-                color = new Color(Mathf.Lerp(from.r, to.r, fraction), Mathf.Lerp(from.g, to.g, fraction), Mathf.Lerp(from.b, to.b, fraction));
-            }
-            if (alphaKeys.Length > 0)
-            {
-                int index = AnimationCurve.Segment(alphaKeys.Length, i => alphaKeys[i].time, time, out float fraction);
-                color.a = fraction > 0f ? Mathf.Lerp(alphaKeys[index].alpha, alphaKeys[index + 1].alpha, fraction) : alphaKeys[index].alpha;
-            }
-            return color;
+            return Color.white;
         }
     }
 }

@@ -100,7 +100,6 @@ namespace UnityEngine
         public Shader shader { get; }
 
         public void SetFloat(string name, float value) { mFloats[name] = value; }
-        public float GetFloat(string name) { return mFloats.TryGetValue(name, out float value) ? value : 0f; }
     }
 
     public class Texture : Object

@@ -3,7 +3,6 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
-        Off = 0,
         On = 1,
         ShadowsOnly = 3
     }
