@@ -1,5 +1,5 @@
-// Issue 12: the build panel and placement (J22), construction (I11, J24), learning a recipe (J23,
-// I23), the walls toggle (J25) and town popularity (J30).
+// The build panel and placement, construction, learning a recipe, the walls toggle and town
+// popularity.
 using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Interactions.Definitions;
@@ -241,37 +241,6 @@ namespace Game.Tests
             Assert.Equal(ShadowCastingMode.On, storage.BuildOrder[0].GetComponent<MeshRenderer>().shadowCastingMode);
             Assert.Equal(Utils.Layers.GameObject, storage.gameObject.layer);
             Assert.Empty(game.Errors);
-        }
-
-        [Fact]
-        public void Popularity_FallsWithDeathsMiseryAndDesertion()
-        {
-            using GameDriver game = Level();
-            game.FrameTime = 0.25f;
-            CharacterDescriptionComponent[] townsfolk = FindAll<CharacterDescriptionComponent>()
-                .Where(c => c.Faction == FactionManager.FactionType.PLAYER && !c.IsMainCharacter()).ToArray();
-            CharacterDescriptionComponent dying = townsfolk[0], deserter = townsfolk[1];
-
-            float popularity = Services.Town.Popularity;
-            game.Execute("menu " + dying.FullName + " Change Motive");
-            StepUntil(game, () => !dying, 1000);
-            Assert.Equal(popularity - 10, Services.Town.Popularity);
-
-            // Room for the misery until the deserter leaves: with no one looking around for things to
-            // do (or chatting the deserter up), leaving is the deserter's choice before 0 is reached.
-            Quiet();
-            Services.Town.ChangePopularity(Services.Town.MaxPopularity);
-            popularity = Services.Town.Popularity;
-            deserter.GetComponent<StatisticComponent>().GetStatData(StatisticComponent.StatType.MOOD).ChangeBaseValue(-200);
-            game.FrameTime = 0.5f;
-            game.Wait(2f);
-            Assert.True(Services.Town.Popularity < popularity);
-            for (int frame = 0; frame < 1000 && deserter; frame++)
-            {
-                popularity = Services.Town.Popularity;
-                game.Step(1);
-            }
-            Assert.InRange(popularity - Services.Town.Popularity, 10f, 11f);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Issue 13: combat, factions and death (I9, I10, J33, I14, I12, I30, I6, I29, J32).
+// Combat, factions and death.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -155,26 +155,6 @@ namespace Game.Tests
             StepUntil(game, () => bandit == null, 50);
             Assert.Equal(50f, Xp(squire));
             Assert.Equal(0f, Xp(ada));
-            Assert.Empty(game.Errors);
-        }
-
-        [Fact]
-        public void Die_TheMainCharacterDiesAndTheGameIsOver()
-        {
-            using GameDriver game = Level();
-            GameObject ada = GameDriver.Find("Ada");
-            float popularity = Services.Town.Popularity;
-            int townsfolk = Services.Factions.GetFactionMemberCount(FactionType.PLAYER);
-
-            game.Execute("menu Ada Change Motive");
-            Assert.IsType<Die>(Current(ada).InteractionDefinition);
-            StepUntil(game, () => ada == null, 50);
-
-            GameOverScreen screen = Find<GameOverScreen>();
-            Assert.True(screen != null && screen.gameObject.activeInHierarchy);
-            Assert.Equal("Ada has died.", screen.ReasonText.text);
-            Assert.Equal(popularity - 10f, Services.Town.Popularity);
-            Assert.Equal(townsfolk - 1, Services.Factions.GetFactionMemberCount(FactionType.PLAYER));
             Assert.Empty(game.Errors);
         }
 

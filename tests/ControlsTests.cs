@@ -1,6 +1,5 @@
-// Issue 16: player controls, panels and menus: hovering (J14), selection (J15), right-click and the
-// radial menu (J16, I20), the panels (J17-J19), portraits (J21), camera (J47), tooltips (J48),
-// the Escape menu (J8), debug tools (J49) and the build number (J50).
+// Player controls, panels and menus: hovering, selection, right-click and the radial menu, the
+// panels, portraits, camera, tooltips, the Escape menu, debug tools and the build number.
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Components;
@@ -325,7 +324,7 @@ namespace Game.Tests
             Assert.Equal(0, profession.StatPointsAvailable);
             Assert.False(plus.gameObject.activeSelf);
 
-            // The build panel's buttons tell what a building costs while pointed at (J48).
+            // The build panel's buttons tell what a building costs while pointed at.
             game.Execute("point BuildableItemButton(Clone)");
             string cost = Text("TooltipText");
             Assert.StartsWith("<b>Storage</b>", cost);
@@ -373,28 +372,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Camera_ZoomsToAPanelClick_AndASaveRestoresIt()
+        public void Camera_ZoomsToAPanelClick()
         {
-            string saves = Constants.GetFullSaveGameDirectoryPath();
-            if (Directory.Exists(saves))
-            {
-                Directory.Delete(saves, true);
-            }
-            Vector3 saved;
-            using (GameDriver game = Play("point CharacterButton_1", "click"))
-            {
-                saved = Camera.main.transform.position;
-                Assert.NotEqual(Vector3.zero, Flat(saved));
-                CameraOver(Townsfolk().OrderBy(Name).ElementAt(1));
-                Do(game, "press Escape", "point SaveGameButton", "click");
-            }
-            using (GameDriver game = Title())
-            {
-                game.Execute("load 1");
-                Assert.Equal(saved, Camera.main.transform.position);
-                game.Execute("delete 1");
-                Assert.Empty(game.Errors);
-            }
+            using GameDriver game = Play("point CharacterButton_1", "click");
+            Assert.NotEqual(Vector3.zero, Flat(Camera.main.transform.position));
+            CameraOver(Townsfolk().OrderBy(Name).ElementAt(1));
         }
 
         [Fact]

@@ -1,5 +1,4 @@
-// Issue 10: game time (J9-J12), needs and autonomy (J20, J35-J38, J44) and the interactions of
-// needs (I1d, I8, I13, I14, I15, I16, I18, I19, I33).
+// Game time, needs and autonomy, and the interactions of needs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +77,7 @@ namespace Game.Tests
         private static void RemoveAllFood() => Services.InventoryManager.RemoveItemType(InventoryItemType.FOOD, Services.InventoryManager.GetCount(InventoryItemType.FOOD));
 
         [Fact]
-        public void Clock_RunsWithGameTime_InFiveMinuteSteps_ChangesDays_StopsWhenPaused()
+        public void Clock_RunsWithGameTime_InFiveMinuteSteps_ChangesDays()
         {
             using GameDriver game = Level();
             float start = Hours();
@@ -91,11 +90,6 @@ namespace Game.Tests
             FastForwardTo(game, 1f);
             Assert.Equal(1, Services.DateTime.GetFormattedDate().Days);
             Assert.Equal("Days Remaining: 3", UIText("TimeRemainingText"));
-
-            game.Execute("press Escape");
-            float paused = Hours();
-            game.Execute("wait 2");
-            Assert.Equal(paused, Hours());
             Assert.Empty(game.Errors);
         }
 

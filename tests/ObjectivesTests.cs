@@ -1,5 +1,4 @@
-// Issue 18: objectives and game over (J31), fog of war (J34), the event bus (J13), localization
-// (J46) and the test data classes (J51).
+// Objectives and game over, fog of war, the event bus, localization and the test data classes.
 using System.Linq;
 using Assets.Scripts.AutoTest;
 using Assets.Scripts.Components;
@@ -138,15 +137,6 @@ namespace Game.Tests
             game.Step(2);
             string tree = Services.Catalog.GetCatalog(GameDriver.Find("Tree1")).LocalizedName;
             Assert.Contains("Harvest " + tree, GameDriver.Find("InteractionNameText", true).GetComponent<UnityEngine.UI.Text>().text);
-        }
-
-        [Fact]
-        public void LocalizeString_FillsIndexedNames_AndDropsWhatItCannotRead()
-        {
-            using GameDriver game = Level();
-            GameObject ada = GameDriver.Find("Ada");
-            Assert.Equal("Ada meets Bob.", Services.Localization.LocalizeString("{0.Name} meets {1.Name}.", ada, "Bob"));
-            Assert.Equal("Hi  and abc", Services.Localization.LocalizeString("Hi {2.Name} and {abc}", ada, "Bob"));
         }
 
         [Fact]

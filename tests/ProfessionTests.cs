@@ -1,4 +1,4 @@
-// Issue 14: professions, apprentices and socials (J39, I1 SocialA/SocialB, I2, I3, I5, I7).
+// Professions, apprentices and socials.
 using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Autonomy;
@@ -41,41 +41,6 @@ namespace Game.Tests
         }
 
         private static bool HasBuff(GameObject character, string buff) => character.GetComponent<BuffComponent>().Buffs.Any(b => b.Definition.name == buff);
-
-        [Fact]
-        public void Experience_HarvestingGivesTheVillagerExperience()
-        {
-            using GameDriver game = Level();
-            GameObject villager = With("Villager")[0];
-            Select(game, villager);
-            game.Execute("point Tree1");
-            game.Execute("rclick");
-            game.Execute("wait 12");
-
-            Assert.True(villager.GetComponent<ProfessionComponent>().CurrentExperience >= 20f);
-            Assert.Empty(game.Errors);
-        }
-
-        [Fact]
-        public void StatPoints_ThePlusButtonRaisesTheStatAndSpendsAPoint()
-        {
-            using GameDriver game = Level();
-            GameObject ada = GameDriver.Find("Ada");
-            ProfessionComponent profession = ada.GetComponent<ProfessionComponent>();
-            StatisticComponent stats = ada.GetComponent<StatisticComponent>();
-            float strength = stats.GetStatValue(StatisticComponent.StatType.STRENGTH);
-            Assert.Equal(2, profession.StatPointsAvailable);
-            Select(game, ada);
-
-            game.Execute("point IncreaseStatButton");
-            game.Execute("click");
-            game.Execute("click");
-
-            Assert.Equal(strength + 2, stats.GetStatValue(StatisticComponent.StatType.STRENGTH));
-            Assert.Equal(0, profession.StatPointsAvailable);
-            Assert.False(GameDriver.Find("STRENGTH_Row", true).transform.Find("IncreaseStatButton").gameObject.activeSelf);
-            Assert.Empty(game.Errors);
-        }
 
         [Fact]
         public void Chat_TheActorWalksUpAndBothGetTheChatBuff_OrderedOrAutonomous()

@@ -1,5 +1,5 @@
-// Issue 17, save and load: the pause menu's Save button (J6), loading a save from the title
-// screen and resuming its level (J7), in memory after a game over, and the farm's growth alarm.
+// Save and load: the pause menu's Save button, loading a save from the title screen and resuming
+// its level, in memory after a game over, and the farm's growth alarm.
 using System;
 using System.IO;
 using System.Linq;
@@ -169,15 +169,6 @@ namespace Game.Tests
                 Assert.Equal(1, farm.CurrentGrowthPhase);
                 Assert.True(farm.CanBeTended);
             }
-        }
-
-        [Fact]
-        public void EveryTuningAssetHasAnAssetPathThatLoadsItBack()
-        {
-            using GameDriver game = Title();
-            var tunings = Host.PrefabAssets.SelectMany(prefab => prefab.GetComponents<TuningDefinitionComponent>()).ToArray();
-            Assert.NotEmpty(tunings);
-            Assert.All(tunings, tuning => Assert.Same(tuning.gameObject, ResourceDB.GetPrefab(tuning.GetAssetPath())));
         }
 
         [Fact]

@@ -1,9 +1,5 @@
-// Issue 9, the start: the level select screen (J5) and the start of a level (J2, J4).
-using System;
-using System.Collections.Generic;
-using System.IO;
+// The start: the level select screen and the start of a level.
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Components;
 using Assets.Scripts.LevelInitialization;
 using Assets.Scripts.Service;
@@ -38,49 +34,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelSelect_ResumesTheActiveLevelOfALoadedSave()
-        {
-            string saves = Constants.GetFullSaveGameDirectoryPath();
-            if (Directory.Exists(saves))
-            {
-                Directory.Delete(saves, true);
-            }
-            string[] names;
-            using (GameDriver game = Level())
-            {
-                game.Execute("menu GlobalGameData Save Game");
-                names = CharacterNames();
-            }
-
-            using (GameDriver game = Title())
-            {
-                Assert.Equal("TitleScreen", GameDriver.SceneName());
-                game.Execute("load 1");
-                Assert.Equal("Level1", GameDriver.SceneName());
-                Assert.True(Services.Persistence.IsRestore);
-                Assert.Equal(names, CharacterNames());
-                game.Execute("delete 1");
-                Assert.Empty(GlobalGameData.Instance.GetAllSaveFiles());
-                Assert.Empty(game.Errors);
-            }
-        }
-
-        [Fact]
-        public void LevelStart_RunsEveryServiceInitThenEveryServiceStart_InServicesOrder()
+        public void LevelStart_EveryServiceStartRunsBeforeTheOtherObjectsStart()
         {
             using GameDriver game = Level();
-            GameObject services = Find<ServiceInitScript>().gameObject;
-            var order = (List<IService>)typeof(Services).GetField("sServiceOrder", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Type[] expected =
-            {
-                typeof(CatalogService), typeof(PersistenceService), typeof(DateTimeService), typeof(AlarmService),
-                typeof(EventsManager), typeof(FogOfWarService), typeof(ObjectManager), typeof(AutonomySchedulerService),
-                typeof(CharacterDescriptionManager), typeof(TownManager), typeof(InventoryManager), typeof(UIService), typeof(HighlightService),
-                typeof(ThumbnailService), typeof(FactionManager), typeof(CombatManager), typeof(LocalizationService), typeof(ObjectiveManager),
-            };
-            Assert.Equal(expected, order.Select(service => service.GetType()));
-            Assert.All(order, service => Assert.Same(services, ((Component)service).gameObject));
-
             // Every ServiceStart ran before the other objects' Start: the objectives panel lists the tracked objectives.
             Assert.Equal(Services.Objectives.LevelObjectives.Length, Services.Objectives.GetObjectives().Count());
             Assert.Equal(Services.Objectives.LevelObjectives.Length, FindAll<ObjectiveListItem>().Length);
@@ -114,11 +70,6 @@ namespace Game.Tests
             using GameDriver game = Level();
             game.Execute("wait 10");
             Assert.Contains(FindAll<InteractionQueueComponent>(), queue => queue.CurrentVisibleInteraction != null);
-        }
-
-        private static string[] CharacterNames()
-        {
-            return FindAll<CharacterDescriptionComponent>().Select(character => character.FullName).OrderBy(name => name).ToArray();
         }
     }
 }

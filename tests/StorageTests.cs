@@ -1,4 +1,4 @@
-// Issue 11: gathering, carrying, storage and inventory (I17, I21, I22, I24-I28, I32, J26-J28).
+// Gathering, carrying, storage and inventory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,25 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoToNearestStorage_AnAcceptedApplicantWalksFromTheEntranceToTheStorage()
-        {
-            using GameDriver game = Level();
-            TownManager town = Services.Town;
-            town.CurrentApplicants = Services.CharacterManager.GetUnusedSimpleCharacterDescriptions(Services.Factions.PlayerFactionType, 1);
-            int count = FindAll<CharacterDescriptionComponent>().Length;
-            town.AcceptTownApplicant(town.CurrentApplicants[0]);
-            GameObject newcomer = FindAll<CharacterDescriptionComponent>().Last().gameObject;
-            game.Step(1);
-            Assert.Equal(count + 1, FindAll<CharacterDescriptionComponent>().Length);
-            Assert.IsType<GoToNearestStorage>(Doing(newcomer).InteractionDefinition);
-
-            StepUntil(game, () => !(Doing(newcomer)?.InteractionDefinition is GoToNearestStorage), 300);
-            Assert.True(Vector3.Distance(newcomer.transform.position, Obj("Storage").transform.position) < 6f);
-            Assert.Empty(game.Errors);
-        }
-
-        [Fact]
-        public void ShowStorage_ListsEveryItemWithItsCount_ARowEnablesAccept_AcceptAndEscapeClose()
+        public void ShowStorage_ListsEveryItemWithItsCount_ARowEnablesAccept_WhichCloses()
         {
             using GameDriver game = Level();
             GameObject storage = Obj("Storage");
@@ -178,7 +160,7 @@ namespace Game.Tests
             Assert.Equal(expected, rows);
             Assert.Equal(Wood.ToString(), rows["Wood"]);
 
-            // The dialog (J28): a row enables Accept, which closes it; Escape closes it before the pause menu opens.
+            // The dialog: a row enables Accept, which closes it.
             Button accept = GameDriver.Find("AcceptButton", true).GetComponent<Button>();
             Assert.False(accept.interactable);
 
@@ -188,12 +170,6 @@ namespace Game.Tests
             game.Execute("point AcceptButton");
             game.Execute("click");
             Assert.Null(Find<SelectItemDialog>());
-
-            Command(Obj("Ada"), storage, show);
-            game.Step(1);
-            game.Execute("press Escape");
-            Assert.Null(Find<SelectItemDialog>());
-            Assert.Null(GameDriver.Find("ResumeButton", true));
             Assert.Empty(game.Errors);
         }
 

@@ -1,4 +1,4 @@
-// Issue 15: applicants and housing (J29, J30), the shop (I31), farming (J45, I1c) and equipment (J40).
+// Applicants and housing, the shop, farming and equipment.
 using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Professions;
