@@ -93,11 +93,12 @@ namespace Game.Tests
                 // The player's attack, raised from USER_DIRECTED once the squire closes in.
                 ordered ??= Current(squire) as CombatInteractionA.CombatInteractionAInteraction;
                 raised |= ordered?.Priority == Interaction.InteractionPriority.COMBAT;
-                if (Health(bandit) != last)
+                // Between the swings its health may tick up while no attack of either side is under way.
+                if (Health(bandit) < last)
                 {
                     drops.Add(last - Health(bandit));
-                    last = Health(bandit);
                 }
+                last = Health(bandit);
                 return drops.Count == 2;
             }, 300);
 
@@ -246,36 +247,48 @@ namespace Game.Tests
             {
                 using GameDriver game = Level();
                 GameObject squire = Squire(), ada = GameDriver.Find("Ada"), bandit = Bandit();
-                Quiet(bandit);
+                // The bandit starts no fight of its own: it only defends and replies.
+                Quiet();
+                bandit.GetComponent<AutonomyComponent>().enabled = false;
                 squire.transform.position = new Vector3(24f, 0f, 19f);
                 ada.transform.position = new Vector3(21f, 0f, 22f);
-                // Hurt, so that their health has room to regenerate.
+                // Hurt, so that their health has room to regenerate, and armoured, so that the bandit's replies do not wear them down.
                 foreach (GameObject ally in new[] { squire, ada })
                 {
-                    ally.GetComponent<MotiveComponent>().GetMotiveData(Motive.HEALTH).ChangeValue(-5f);
+                    MotiveIntensityPair health = ally.GetComponent<MotiveComponent>().GetMotiveData(Motive.HEALTH);
+                    health.ChangeValue(-health.MaxValueWithOverride / 2f);
+                    SetStat(ally, StatType.ARMOR, 100);
                 }
 
                 // The host's own frame, so that no one walks out from under the pointer between the clicks.
                 game.FrameTime = 1f / 50f;
                 Order<CombatInteractionA>(game, squire, "Bandit", ada);
                 game.FrameTime = 0.1f;
-                StepUntil(game, () => Services.Combat.GetCombatSituationMembers(Services.Combat.GetCombatSituation(bandit))?.Count() == 3, 300);
+                // Each has been in the fight with the bandit.
+                var joined = new HashSet<GameObject>();
+                StepUntil(game, () =>
+                {
+                    int fight = Services.Combat.GetCombatSituation(bandit);
+                    joined.UnionWith(new[] { squire, ada }.Where(ally => fight != 0 && Services.Combat.GetCombatSituation(ally) == fight));
+                    return joined.Count == 2;
+                }, 300);
                 if (killed)
                 {
                     game.Execute("menu Bandit Change Motive");
                 }
                 else
                 {
-                    // Both run home, out of the bandit's leash; the bandit starts no fight of its own.
-                    bandit.GetComponent<AutonomyComponent>().enabled = false;
+                    // Both run home.
                     game.Execute("point -5 -5");
                     game.Execute("rclick");
                 }
-                LeashComponent leash = bandit.GetComponent<LeashComponent>();
-                StepUntil(game, () => !InCombat(squire) && !InCombat(ada) && (killed ? bandit == null : !InCombat(bandit) && !leash.IsWithinLeash(squire.transform.position) && !leash.IsWithinLeash(ada.transform.position)), 1500);
-                float[] health = { Health(squire), Health(ada) };
+                // Over once no one is in combat and no attack or defence is left to run (a reply of the bandit's may go on to a death).
+                var attack = Offered<CombatInteractionA>(bandit);
+                System.Func<GameObject, bool> fighting = go => go != null && (InCombat(go) || go.GetComponent<InteractionQueueComponent>() is var queue && (queue.HasInteraction(attack) || queue.HasInteraction(attack.CombatBDefinition)));
+                StepUntil(game, () => !fighting(squire) && !fighting(ada) && !fighting(bandit) && (!killed || bandit == null), 1500);
+                float[] before = { Health(squire), Health(ada) };
                 game.Wait(10f);
-                Assert.True(Health(squire) > health[0] && Health(ada) > health[1]);
+                Assert.True(Health(squire) > before[0] && Health(ada) > before[1]);
                 Assert.Empty(game.Errors);
             }
         }

@@ -252,7 +252,7 @@ namespace Assets.Scripts.Interactions.Definitions
             /// <summary>
             /// An attack that ends before its swing was rolled (the chase failed or was called off,
             /// or the target may no longer be attacked), or whose swing drew no response while the
-            /// target is not fighting this attacker (it is busy with someone or something else),
+            /// target does not fight this attacker back (it is busy with someone or something else),
             /// ends the fight for the attacker: it leaves its combat situation, which ends once no
             /// two members are left to fight each other. When either side is dying the situation
             /// is left to Die, which first shares the experience among its members.
@@ -260,8 +260,12 @@ namespace Assets.Scripts.Interactions.Definitions
             protected override void OnExit()
             {
                 base.OnExit();
+                // The target fights back when it attacks this actor, or when its defence against this
+                // actor was told of an attack's end (raised to COMBAT), after which it replies.
                 Interaction targetBusyWith = mTargetInteractionQueue != null ? mTargetInteractionQueue.CurrentVisibleInteraction : null;
-                bool unanswered = mPushedInteractionB == null && !( targetBusyWith is BaseCombatInteraction && targetBusyWith.Target == Actor );
+                bool fightsBack = targetBusyWith != null && targetBusyWith.Target == Actor && ( targetBusyWith is CombatInteractionAInteraction
+                    || targetBusyWith is CombatInteractionB.CombatInteractionBInteraction && targetBusyWith.Priority == InteractionPriority.COMBAT );
+                bool unanswered = mPushedInteractionB == null && !fightsBack;
                 if( ( mAttackOutcome == null || unanswered ) && IsAlive( Actor ) && IsAlive( Target ) )
                 {
                     Services.Combat.RemoveFromCombat( Actor );
