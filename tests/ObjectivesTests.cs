@@ -93,10 +93,7 @@ namespace Game.Tests
             // Ada goes near it: from then on it can be seen and attacked, and it moves again.
             game.Execute("point 22 17");
             game.Execute("rclick");
-            for (int i = 0; i < 1000 && fog.IsInCompleteFog(spot); i++)
-            {
-                game.Step(1);
-            }
+            StepUntil(game, () => !fog.IsInCompleteFog(spot), 1000);
             game.Execute("point Bandit");
             Assert.Equal("Bandit", GameDriver.Find("HoverNameText", true).GetComponent<UnityEngine.UI.Text>().text);
             game.Execute("rclick");

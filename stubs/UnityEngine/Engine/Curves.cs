@@ -37,27 +37,19 @@ namespace UnityEngine
             {
                 return 0f;
             }
-            int index = Segment(keys.Length, i => keys[i].time, time, out float fraction);
-            return fraction > 0f ? Mathf.Lerp(keys[index].value, keys[index + 1].value, fraction) : keys[index].value;
-        }
-
-        // The key at or before time, and how far time lies toward the next key (0 at either end).
-        private static int Segment(int count, Func<int, float> timeAt, float time, out float fraction)
-        {
-            fraction = 0f;
-            for (int i = 0; i + 1 < count; i++)
+            // Linear between the two keys around time; the end values hold outside them.
+            for (int i = 0; i + 1 < keys.Length; i++)
             {
-                if (time < timeAt(i))
+                if (time < keys[i].time)
                 {
-                    return i;
+                    return keys[i].value;
                 }
-                if (time < timeAt(i + 1))
+                if (time < keys[i + 1].time)
                 {
-                    fraction = (time - timeAt(i)) / (timeAt(i + 1) - timeAt(i));
-                    return i;
+                    return Mathf.Lerp(keys[i].value, keys[i + 1].value, (time - keys[i].time) / (keys[i + 1].time - keys[i].time));
                 }
             }
-            return count - 1;
+            return keys[keys.Length - 1].value;
         }
     }
 
