@@ -153,6 +153,10 @@ namespace Game.Tests
             house.IncrementProgress(50f);
             Assert.Equal(popularity, Services.Town.Popularity);
             Assert.Single(house.transform.Cast<Transform>(), c => c.name == "Bed(Clone)");
+            // A building taken off the register takes back the popularity it added.
+            Services.InventoryManager.RemoveBuilding(house);
+            Assert.Equal(popularity - 10 - 2, Services.Town.Popularity);
+            Assert.Equal(1, Services.InventoryManager.GetBuildingCount(houses));
 
             Place(game, Storage, "-6 6");
             BuildingComponent storage = Building("Storage(Clone)");

@@ -90,6 +90,7 @@ namespace Game.Tests
             FastForwardTo(game, 1f);
             Assert.Equal(1, Services.DateTime.GetFormattedDate().Days);
             Assert.Equal("Days Remaining: 3", UIText("TimeRemainingText"));
+            Assert.Equal(8, new Assets.Scripts.Service.DateTime.FormattedDate(25L * 86400000 + 8 * 3600000).Hours);
             Assert.Empty(game.Errors);
         }
 
@@ -114,6 +115,13 @@ namespace Game.Tests
             Assert.Equal(new[] { "early" }, fired);
             game.Execute("wait 4");
             Assert.Equal(new[] { "early", "late" }, fired);
+
+            // An alarm that cancels itself from its callback leaves the next due alarm to fire.
+            int self = 0;
+            self = alarms.AddAlarm(owner, "self", 1f, () => { fired.Add("self"); alarms.CancelAlarm(self); });
+            alarms.AddAlarm(owner, "next", 1f, () => fired.Add("next"));
+            game.Execute("wait 4");
+            Assert.Equal(new[] { "early", "late", "self", "next" }, fired);
         }
 
         [Fact]

@@ -38,6 +38,13 @@ namespace Game.Tests
             string folder = Path.Combine(Constants.GetFullSaveGameDirectoryPath(), save.FolderName);
             Assert.Equal(new[] { "Level1.lvl", "metadata.bin" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Empty(game.Errors);
+
+            // A save into the same folder that fails on the disk keeps the earlier save's files.
+            File.Delete(Path.Combine(folder, "metadata.bin"));
+            Directory.CreateDirectory(Path.Combine(folder, "metadata.bin"));
+            game.Execute("menu GlobalGameData Save Game");
+            Assert.Single(game.Errors);
+            Assert.True(File.Exists(Path.Combine(folder, "Level1.lvl")));
         }
 
         [Fact]

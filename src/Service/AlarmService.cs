@@ -129,8 +129,6 @@ namespace Assets.Scripts.Service
         {
             mLastUpdateTime = Services.DateTime.GetFormattedDate();
 
-            int numElementsToClear = 0;
-
             if (mLastUpdateTime.Ticks >= mEarliestTriggerTime)
             {
                 for (int i = 0; i < mQueue.Count; ++i)
@@ -139,7 +137,9 @@ namespace Assets.Scripts.Service
 
                     if (data.mTriggerTime <= mLastUpdateTime.Ticks)
                     {
-                        ++numElementsToClear;
+                        // Leaves the queue before its callback runs, which may cancel or add
+                        // alarms; the next due alarm then stands at the same index.
+                        mQueue.RemoveAt(i--);
 
                         // Alarms whose owner was destroyed are still removed, but their callback
                         // is skipped.
@@ -162,13 +162,6 @@ namespace Assets.Scripts.Service
                         //Data is ordered by trigger time, no need to go further
                         break;
                     }
-                }
-
-                if (numElementsToClear > 0)
-                {
-                    // Due alarms form a prefix of the sorted queue, so removing the first N drops
-                    // exactly the ones handled.
-                    mQueue.RemoveRange(0, numElementsToClear);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.CharacterDescription;
 using Assets.Scripts.Components.Professions;
@@ -230,10 +231,13 @@ namespace Assets.Scripts.Service
 
             SimpleCharacterDescription description = new SimpleCharacterDescription(id);
             description.IsFemale = Random.value > 0.5f;
-            // When an override is supplied, FullName is not assigned here.
             if (String.IsNullOrEmpty(nameOverride))
             {
                 description.FullName = GenerateName(description.IsFemale);
+            }
+            else
+            {
+                description.FullName = nameOverride;
             }
 
             int numPredefinedStats = mFactionPredefinedChars[factionType].PredefinedStats.Length;
@@ -435,7 +439,16 @@ namespace Assets.Scripts.Service
             if (mSelectableCharacters.Contains(id))
             {
                 mSelectableCharacters.Remove(id);
-                mSelectedList.Remove(id);
+                if (mSelectedList.Remove(id))
+                {
+                    // The focus passes to another selected character, if any.
+                    if (mSelectedFocus == id)
+                    {
+                        mSelectedFocus = 0;
+                        ChangeFocus(mSelectedList.FirstOrDefault());
+                    }
+                    Services.EventsManager.TriggerDelayedEvent(GlobalEventType.kCharacterSelectChanged);
+                }
                 RecalculateMaxProfessionLevels();
                 Services.EventsManager.TriggerEvent(GlobalEventType.kSelectableCharacterRemoved, new ObjectIdEventData(id));
             }

@@ -96,12 +96,13 @@ namespace Assets.Scripts.Service
             public void Merge(CombatSituation other)
             {
                 // GetMembers returns a copy, so removing from the other situation while iterating
-                // is allowed. The emptied situation stays registered in mAllSituations.
+                // is allowed. The emptied situation then ends, which unregisters it.
                 foreach (GameObject player in other.GetMembers())
                 {
                     other.RemoveMember(Utils.GetObjectId(player), false);
                     AddMember(player);
                 }
+                other.End();
             }
 
             public void End()

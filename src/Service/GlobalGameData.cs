@@ -103,6 +103,7 @@ namespace Assets.Scripts.Service
                 return false;
             }
 
+            FileStream file = null;
             try
             {
                 mCurrentSaveFileDirectory = saveFolderName;
@@ -114,10 +115,11 @@ namespace Assets.Scripts.Service
                 foreach (string fi in savefiles)
                 {
                     string fileName = Path.GetFileName(fi);
-                    FileStream file = File.Open(fi, FileMode.Open);
+                    file = File.Open(fi, FileMode.Open);
 
                     StreamingContext context = new StreamingContext(StreamingContextStates.Persistence);
                     BinaryFormatter bf = new BinaryFormatter(null, context);
+                    bf.Binder = new SaveGameSerializationBinder();
                     if (fileName.Equals(kMetaDataFileName))
                     {
                         mCurrentSaveMetaData = (SaveFileMetaData)bf.Deserialize(file);
@@ -136,9 +138,10 @@ namespace Assets.Scripts.Service
                     file.Close();
                 }
             }
-            catch (IOException ioe)
+            catch (Exception ex)
             {
-                Debug.LogError("Error while trying to load game" + mCurrentSaveFileDirectory + ": " + ioe);
+                file?.Close();
+                Debug.LogError("Error while trying to load game" + mCurrentSaveFileDirectory + ": " + ex);
                 mCurrentSaveFileDirectory = null;
                 return false;
             }
@@ -167,6 +170,9 @@ namespace Assets.Scripts.Service
 
             string saveGamesDir = Constants.GetFullSaveGameDirectoryPath();
             string levelDir = saveGamesDir + "/" + mCurrentSaveFileDirectory;
+            // A failed save removes only a folder it made, never an earlier save's.
+            bool newLevelDir = !Directory.Exists(levelDir);
+            FileStream file = null;
 
             try
             {
@@ -175,7 +181,7 @@ namespace Assets.Scripts.Service
 
                 // save meta data for save game
                 string metadataPath = levelDir + "/" + kMetaDataFileName;
-                FileStream file = File.Open(metadataPath, FileMode.Create, FileAccess.Write);
+                file = File.Open(metadataPath, FileMode.Create, FileAccess.Write);
                 StreamingContext context = new StreamingContext(StreamingContextStates.Persistence);
                 BinaryFormatter bf = new BinaryFormatter(null, context);
 
@@ -220,7 +226,11 @@ namespace Assets.Scripts.Service
             catch (Exception ex)
             {
                 Debug.LogError("Error while trying to save game: " + ex);
-                Directory.Delete(levelDir, true);
+                file?.Close();
+                if (newLevelDir)
+                {
+                    Directory.Delete(levelDir, true);
+                }
             }
         }
 
@@ -285,11 +295,13 @@ namespace Assets.Scripts.Service
                     string metadataPath = subDir + "/" + kMetaDataFileName;
                     if (File.Exists(metadataPath))
                     {
+                        FileStream file = null;
                         try
                         {
-                            FileStream file = File.Open(metadataPath, FileMode.Open);
+                            file = File.Open(metadataPath, FileMode.Open);
                             StreamingContext context = new StreamingContext(StreamingContextStates.Persistence);
                             BinaryFormatter bf = new BinaryFormatter(null, context);
+                            bf.Binder = new SaveGameSerializationBinder();
 
                             SaveFileMetaData metaData = (SaveFileMetaData)bf.Deserialize(file);
                             metaData.FolderName = Path.GetFileName(subDir);
@@ -297,7 +309,10 @@ namespace Assets.Scripts.Service
 
                             file.Close();
                         }
-                        catch { }
+                        catch
+                        {
+                            file?.Close();
+                        }
                     }
                 }
             }

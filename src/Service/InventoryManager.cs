@@ -307,9 +307,9 @@ namespace Assets.Scripts.Service
             List<long> buildings;
             string assetPath = Services.Catalog.GetCatalog(building.gameObject).GetAssetPath();
 
-            if (mBuildings.TryGetValue(assetPath, out buildings))
+            if (mBuildings.TryGetValue(assetPath, out buildings) && buildings.Remove(building.gameObject.GetObjectId()))
             {
-                buildings.Remove(building.gameObject.GetObjectId());
+                Services.Town.ChangePopularity(-building.GetPopularityContribution());
             }
         }
 

@@ -38,7 +38,8 @@ namespace Assets.Scripts.Service
         /// </summary>
         private void Update()
         {
-            if (mCurrentlyRendering != null)
+            // The copy is rendered and destroyed even when its character was destroyed meanwhile.
+            if (mCurrentlyRendering != null || mModelCopy != null)
             {
                 RenderThumbnail(mCurrentlyRendering);
                 mCurrentlyRendering = null;

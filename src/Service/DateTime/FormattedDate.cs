@@ -17,7 +17,7 @@ namespace Assets.Scripts.Service.DateTime
             long remainder = ticks;
             // Example: 30,600,000 ticks gives 0 d, 8 h, 30 m, 0 s, 0 ms.
             Days = (int)(ticks / TimeConstants.kMillisecondsPerDay);
-            remainder -= Days * TimeConstants.kMillisecondsPerDay;
+            remainder -= (long)Days * TimeConstants.kMillisecondsPerDay;
 
             Hours = (int)(remainder / TimeConstants.kMillisecondsPerHour);
             remainder -= Hours * TimeConstants.kMillisecondsPerHour;
