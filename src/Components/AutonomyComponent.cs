@@ -118,10 +118,9 @@ public class AutonomyComponent : MonoBehaviour, IPersistable
             // when that point is within LastUserDirectedPosMaxDistance of the actor.
             if (motivePos != Vector3.zero && Vector3.Distance(pos, motivePos) < LastUserDirectedPosMaxDistance)
             {
-                // Objects found by both spheres appear twice, so their interactions are scored and
-                // listed twice.
+                // Objects found by both spheres are listed once.
                 colliders.AddRange(Physics.OverlapSphere(motivePos, LastUserDirectedPosPingRadius,
-                    Utils.LayersMasks.GameObject));
+                    Utils.LayersMasks.GameObject).Except(colliders));
             }
         }
         else

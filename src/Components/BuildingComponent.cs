@@ -155,6 +155,12 @@ namespace Assets.Scripts.Components
                 c.gameObject.layer = Utils.Layers.NavMeshData;
                 c.gameObject.SetActive(true);
             }
+
+            // DisableFootprint may have disabled them.
+            foreach (NavMeshObstacle obstacle in GetComponentsInChildren<NavMeshObstacle>(true))
+            {
+                obstacle.enabled = true;
+            }
         }
 
         private void DisableFootprint()

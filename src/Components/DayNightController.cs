@@ -58,6 +58,12 @@ namespace Assets.Scripts.Components
             Stars.Stop();
             RenderSettings.fog = true;
         }
+
+        private void OnDestroy()
+        {
+            // The copy is never saved, so it goes with the controller.
+            Destroy(mSkyboxMaterial);
+        }
         
         // Update is called once per frame
         void Update ()

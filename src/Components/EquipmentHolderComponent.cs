@@ -70,6 +70,16 @@ namespace Assets.Scripts.Components
                 Unequip(slot);
             }
 
+            // Items in overlapping slots go too: a two-handed item and either hand, a full body
+            // item and the head or body.
+            foreach (EquipmentSlot equippedSlot in new List<EquipmentSlot>(mEquippedItems.Keys))
+            {
+                if ((equippedSlot & slot) != 0)
+                {
+                    Unequip(equippedSlot);
+                }
+            }
+
             // Create a new instance of the equippable item and equip it
             var instance = catalogData.CreateNewObject(initiallyActive: true);
             // Add would throw on an existing key, so the slot must already have been cleared by

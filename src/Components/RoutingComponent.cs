@@ -187,6 +187,8 @@ namespace Assets.Scripts.Components
             {
                 mNavMeshAgent.updateRotation = true;
                 mNavMeshAgent.updatePosition = true;
+                // The end of the last route stopped the agent.
+                mNavMeshAgent.isStopped = false;
 
                 mCurrentRouteWalkStyle = m_RequestedWalkStyle;
                 if (mCurrentRouteWalkStyle == WalkStyle.Default)

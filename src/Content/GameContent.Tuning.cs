@@ -193,9 +193,7 @@ namespace Assets.Scripts.Content
             buff.MotiveToSolve = motiveToSolve;
             buff.AutoSolveForMotiveOnApply = motiveToSolve != Motive.UNKNOWN;
             buff.ExpireTimeInMinutes = expireMinutes;
-            // A refresh restarts the expiry from now, so a buff that never expires is not refreshed
-            // (it would expire at once when its motive band re-adds it).
-            buff.ReAddAction = expireMinutes > 0 ? BuffDefinition.ReAddActionType.REFRESH_TIME : BuffDefinition.ReAddActionType.NONE;
+            buff.ReAddAction = BuffDefinition.ReAddActionType.REFRESH_TIME;
             buff.ThoughtBalloonWeight = 50f;
             return buff;
         }

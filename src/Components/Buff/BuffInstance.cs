@@ -94,12 +94,12 @@ public class BuffInstance
             mStacks++;
         }
 
-        switch (Definition.ReAddAction)
+        // A buff that never expires (no positive expiry time) keeps its zero marker.
+        switch (Definition.ExpireTimeInMinutes > 0 ? Definition.ReAddAction : BuffDefinition.ReAddActionType.NONE)
         {
             case BuffDefinition.ReAddActionType.EXTEND_TIME:
                 // EXTEND_TIME adds a full duration to the current expiry, e.g. 30 minutes
-                // remaining plus a 60-minute buff leaves 90. On a non-expiring buff this sets an
-                // expiry starting from tick 0.
+                // remaining plus a 60-minute buff leaves 90.
                 mExpireTime += Definition.ExpireTimeInMinutes * Service.DateTime.TimeConstants.kMillisecondsPerMinute;
                 break;
             case BuffDefinition.ReAddActionType.REFRESH_TIME:

@@ -21,12 +21,13 @@ namespace Assets.Scripts.Components.Catalog
 
         /// <summary>
         /// Toggles the template's active state so the clone's Awake timing follows initiallyActive,
-        /// then reactivates the template. A null parent falls back to the default parent for
-        /// DefaultParentType.
+        /// then reactivates the template. A template without a catalog reference is cloned
+        /// inactive and woken once the reference added to the clone knows its Catalog. A null
+        /// parent falls back to the default parent for DefaultParentType.
         /// </summary>
         public GameObject CreateNewObject(bool initiallyActive, Transform parent, Vector3 position, Quaternion rotation)
         {
-            CanonicalInstance.SetActive(initiallyActive);
+            CanonicalInstance.SetActive(initiallyActive && CanonicalInstance.GetComponent<CatalogReferenceComponent>() != null);
             if (parent == null)
             {
                 parent = Services.Persistence.GetDefaultPersistenceParent(DefaultParentType);
@@ -46,6 +47,7 @@ namespace Assets.Scripts.Components.Catalog
             Utils.GetOrAddComponent<ObjectIdComponent>(newInstance.gameObject);
 
             CanonicalInstance.SetActive(true);
+            newInstance.SetActive(initiallyActive);
             return newInstance;
         }
 

@@ -146,8 +146,7 @@ namespace Assets.Scripts.Components.PlaceableObject
                 RaycastHit hit;
                 bool validPlacement = false;
 
-                // The ray reaches 100 units, not kMaxDistanceToTerrain.
-                if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 100.0f, 
+                if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, kMaxDistanceToTerrain, 
                     Assets.Scripts.Service.Utils.LayersMasks.Terrain))
                 {
                     Vector3 point = hit.point;

@@ -79,10 +79,11 @@ namespace Assets.Scripts.Components.Postures
         {
             ObjectLinkedPostureDefinition bpt = Tuning as ObjectLinkedPostureDefinition;
             GameObject linkedObject = mLinkedObjectRef.Get();
-            // Only logs. A null object still fails on the next line.
+            // A null object is logged, and the posture is entered unlinked.
             if(linkedObject == null)
             {
                 Debug.LogError("Attempting to link a posture to a null object. Posture name: " + bpt.LocalizedName);
+                return;
             }
 
             ReferenceListComponent rlc = linkedObject.GetOrAddComponent<ReferenceListComponent>();

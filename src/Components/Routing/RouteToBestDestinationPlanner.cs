@@ -113,6 +113,11 @@ namespace Assets.Scripts.Components.Routing
               {
                 ReserveDestination();
               }
+              else
+              {
+                // The nested stop of the failed retry has told the owner already.
+                return;
+              }
             }
             break;
           }

@@ -184,7 +184,8 @@ namespace Assets.Scripts.Components.Routing
     protected override void SelectDestinationAndRequestRoute()
     {
       Vector3 agentPos = mRoutingComponent.transform.position;
-      float distanceToDest = Vector3.Distance(agentPos, mCurrentRouteDestination.transform.position);
+      // Measured from the center the rings are built around.
+      float distanceToDest = Vector3.Distance(agentPos, GetBestCenterOfDestination(mCurrentRouteDestination));
       // If the agent is already inside the band, it only turns to face the target and succeeds
       // synchronously without moving.
       if (distanceToDest >= mMinRadius && distanceToDest <= mMaxRadius)

@@ -65,9 +65,8 @@ namespace Assets.Scripts.Components.Stats
                     return ModifierValue;
             }
 
-            // UNKNOWN returns -1 rather than passing the value through, so an unconfigured
-            // modifier replaces the stat with -1.
-            return -1;
+            // UNKNOWN does nothing.
+            return currentValue;
         }
 
         /// <summary>

@@ -88,15 +88,13 @@ namespace UnityEngine.AI
             }
         }
 
-        // A new destination also resumes a stopped agent: RoutingComponent stops the agent at the
-        // end of each route and never clears isStopped, yet expects its next route to walk.
+        // A new destination does not resume a stopped agent: isStopped holds until cleared.
         public bool SetDestination(Vector3 target)
         {
             NavMeshHit hit;
             NavMesh.SamplePosition(target, out hit, float.PositiveInfinity, 0);
             mDestination = hit.position;
             mHasPath = true;
-            isStopped = false;
             return true;
         }
 
