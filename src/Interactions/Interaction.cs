@@ -606,14 +606,12 @@ namespace Assets.Scripts.Interactions
                 mOriginalAnimationIntData = new Dictionary<string, int>();
             }
 
-            // Only the first original value for each name is kept. Later calls with the same name
-            // are ignored entirely and do not set the new value.
-            if( mOriginalAnimationIntData.ContainsKey( name ) )
+            // Only the first original value for each name is kept; every call sets the new value.
+            if( !mOriginalAnimationIntData.ContainsKey( name ) )
             {
-                return;
+                mOriginalAnimationIntData[name] = mAnimator.GetInteger(name);
             }
 
-            mOriginalAnimationIntData[name] = mAnimator.GetInteger(name);
             mAnimator.SetInteger(name, value);
         }
 
@@ -624,12 +622,11 @@ namespace Assets.Scripts.Interactions
                 mOriginalAnimationBoolData = new Dictionary<string, bool>( );
             }
 
-            if (mOriginalAnimationBoolData.ContainsKey(name))
+            if (!mOriginalAnimationBoolData.ContainsKey(name))
             {
-                return;
+                mOriginalAnimationBoolData[name] = mAnimator.GetBool(name);
             }
 
-            mOriginalAnimationBoolData[name] = mAnimator.GetBool(name);
             mAnimator.SetBool(name, value);
         }
 

@@ -320,7 +320,7 @@ namespace Assets.Scripts.Interactions.Definitions
 
             /// <summary>
             /// Does nothing when no outcome was rolled, when the attack missed, or when the target
-            /// is gone.
+            /// is gone or has no motives.
             /// </summary>
             public void ResolveAttack()
             {
@@ -328,7 +328,8 @@ namespace Assets.Scripts.Interactions.Definitions
                 {
                     if( mAttackOutcome.AttackLanded )
                     {
-                        if( Target != null )
+                        // Test lets through targets without motives, which take no damage.
+                        if( Target != null && Target.GetComponent<MotiveComponent>() != null )
                         {
                             MotiveIntensityPair motive = Target.GetComponent<MotiveComponent>().GetMotiveData( Motive.HEALTH );
                             motive.ChangeValue( -mAttackOutcome.DamageDone );
