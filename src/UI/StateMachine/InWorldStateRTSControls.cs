@@ -272,6 +272,12 @@ namespace Assets.Scripts.UI.StateMachine
 			{
 				Services.UI.AddDebugText(UIService.DebuggerMessageType.MOUSE_OVER_OBJECT,
 					"Mouse Raycast hit NOTHING");
+				// A drag released here ends, with no spot to select up to.
+				if (this.mDraggedFrames > 1 && Input.GetMouseButtonUp(Utils.MouseButtons.Left))
+				{
+					this.mDraggedFrames = -1;
+					this.mSelectionDrawer.ResetAndHide();
+				}
 				OnMouseExit();
 				return;
 			}
@@ -304,6 +310,10 @@ namespace Assets.Scripts.UI.StateMachine
 			var terrainHit = tag.Equals("Terrain");
 			if (Services.FogOfWar.IsInCompleteFog(raycast.point) && !terrainHit)
 			{
+				if (this.mDraggedFrames > 1)
+				{
+					TryDrawRectangleSelection(raycast.point, leftButtonUp, shiftHeld);
+				}
 				OnMouseExit();
 				return;
 			}

@@ -14,12 +14,8 @@ namespace Assets.Scripts.UI.Widgets
 		void Update()
 		{
 			FormattedDate formattedDate = Services.DateTime.GetFormattedDate();
-			// Minutes only advance on multiples of five, so the clock ticks in 5-minute steps. For
-			// example, 12:07 still shows 12:05.
-			if (formattedDate.Minutes % 5 == 0)
-			{
-				mPreviousMinutes = formattedDate.Minutes;
-			}
+			// Minutes are shown in 5-minute steps. For example, 12:07 shows 12:05.
+			mPreviousMinutes = formattedDate.Minutes - formattedDate.Minutes % 5;
 			// Minutes under 10 get a leading zero, as in 9:05.
 			string text = $"{formattedDate.Hours}:{(mPreviousMinutes < 10 ? "0" : string.Empty) + mPreviousMinutes}";
 			m_DateTimeText.text = text;

@@ -31,10 +31,12 @@ namespace Assets.Scripts.UI.Widgets {
     }
 
     public override void OnPointerEnter(PointerEventData eventData) {
+      base.OnPointerEnter(eventData);
       mTooltipId = Services.UI.Tooltip.Show(mTooltip, transform.position);
     }
 
     public override void OnPointerExit(PointerEventData eventData) {
+      base.OnPointerExit(eventData);
       Services.UI.Tooltip.Hide(mTooltipId);
       // Zero marks that no tooltip is held by this slot.
       mTooltipId = 0;

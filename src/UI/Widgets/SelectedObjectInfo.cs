@@ -111,6 +111,13 @@ namespace Assets.Scripts.UI.Widgets
 					m_ProfessionIcon.enabled = true;
 				}
 			}
+			else
+			{
+				// Nothing is left from the character shown before.
+				m_ExperienceText.text = string.Empty;
+				m_SelectedObjectDescriptionText.text = string.Empty;
+				m_BuildPanel.DisplayRecipes(new RecipeComponent.RecipeLevelAndExperience[0]);
+			}
 
 			m_ChangeProfessionButton.interactable = canSelectProfession;
 			

@@ -119,7 +119,7 @@ namespace Assets.Scripts.UI.Widgets.Dialog {
     }      
 
     public void AddIconlessItem(string iconPath, string name, string description, object tag, bool interactable = true) {
-      AddItem(null, name, description, 0, tag);
+      AddItem(null, name, description, 0, tag, interactable);
     }
 
     public void AddItem(Sprite icon, string name, string description, int count, object tag, bool interactable = true) {
@@ -136,9 +136,9 @@ namespace Assets.Scripts.UI.Widgets.Dialog {
       }
 
       itemRow.SetOwner(this);
-      if (icon != null) {
-        itemRow.Icon.sprite = icon;
-      }
+      // A reused row shows no icon left from its previous item.
+      itemRow.Icon.sprite = icon;
+      itemRow.Icon.enabled = icon != null;
       itemRow.NameText.text = name;
       itemRow.DescriptionText.text = description;
       // A count of zero or less shows blank, which is how iconless items hide their count.
@@ -182,10 +182,10 @@ namespace Assets.Scripts.UI.Widgets.Dialog {
     public void OnOptionButtonClicked(Option option) {
       if (mController != null) {
 
-        // select our item row
+        // select our item row; hidden pooled rows are not shown, so not chosen
         foreach (Transform child in ScrollViewContentPanel.transform) {
           var itemRow = child.GetComponent<ItemDialogRow>();
-          if (itemRow != null && itemRow.IsSelected) {
+          if (itemRow != null && child.gameObject.activeSelf && itemRow.IsSelected) {
             mController.OnItemChosen(this, itemRow.ItemTag);
           }
         }
