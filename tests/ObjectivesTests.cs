@@ -72,6 +72,8 @@ namespace Game.Tests
         {
             using GameDriver game = Level();
             GameObject bandit = GameDriver.Find("Bandit"), ada = GameDriver.Find("Ada");
+            // Ada stays in town rather than napping in a far bed, from where the walk takes longer.
+            Quiet(bandit);
             Vector3 spot = bandit.transform.position;
             System.Func<bool> offered = () => FindAll<InteractionMenuItem>().Length > 0 || ada.GetComponent<InteractionQueueComponent>().CurrentVisibleInteraction?.Target == bandit;
             var fog = Find<FoW.FogOfWar>();
