@@ -15,7 +15,7 @@ namespace Assets.Scripts.Service
             /// <summary>
             /// Zero is kInvalidSituationId; real ids start at 1 from the counter.
             /// </summary>
-            private int mSituationId = 0;
+            private int mSituationId = kInvalidSituationId;
             private CombatManager mManager;
 
             protected Dictionary<long, GameObject> mMembers = new Dictionary<long, GameObject>();

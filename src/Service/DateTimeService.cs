@@ -50,12 +50,12 @@ namespace Assets.Scripts.Service
         {
             // Time.deltaTime inside FixedUpdate returns the fixed timestep; the fraction of a
             // millisecond is dropped each step.
-            mLastRealTimeDeltaMs = (int)(Time.deltaTime * 1000);
+            mLastRealTimeDeltaMs = (int)(Time.deltaTime * TimeConstants.kMillisecondsPerSecond);
             mRealTimeTicksElapsed += mLastRealTimeDeltaMs;
 
             // Truncated to int per step; with a fixed step of 0.02 s and a multiplier of 1000 that
             // is 20,000 ms.
-            mLastGameTimeDeltaMs = (int)(Time.deltaTime * 1000 * RealTimeToGameTimeMultiplier);
+            mLastGameTimeDeltaMs = (int)(Time.deltaTime * TimeConstants.kMillisecondsPerSecond * RealTimeToGameTimeMultiplier);
             mGameTicksElapsed += mLastGameTimeDeltaMs;
 
             int prevDays = mCurrentFormattedDate.Days;

@@ -258,7 +258,7 @@ namespace Assets.Scripts.Service
                 this.mClickCount = 0;
             }
 
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(Utils.MouseButtons.Left))
             {
                 this.mClickCount++;
                 this.mDoubleClickTimer = 0;

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Service.DateTime
         public float GetHourOfDay()
         {
             // Fractional hour, e.g. 8 h 30 m gives 8.5.
-            return Hours + ((float)Minutes / TimeConstants.kMinutesPerHour) + ((float)Seconds / (3600)) + ((float)Milliseconds / (3600000));
+            return Hours + ((float)Minutes / TimeConstants.kMinutesPerHour) + ((float)Seconds / (3600)) + ((float)Milliseconds / TimeConstants.kMillisecondsPerHour);
         }
 
         public string GetTimeString()
