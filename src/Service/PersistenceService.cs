@@ -224,8 +224,8 @@ namespace Assets.Scripts.Service
         {
           foreach (FieldNamePair savedField in savedComponent.SavedFields)
           {
-            var propertyInfo = type.GetField(savedField.FieldName, sSavedFieldsBindingFlags);
-            if (propertyInfo != null)
+            var fieldInfo = type.GetField(savedField.FieldName, sSavedFieldsBindingFlags);
+            if (fieldInfo != null)
             {
               switch (savedField.Type)
               {
@@ -233,7 +233,7 @@ namespace Assets.Scripts.Service
                 // and skipped.
                 case FieldNamePair.FieldType.GENERIC_SERIALIZABLE:
                   {
-                    propertyInfo.SetValue(persistedComp, savedField.Data);
+                    fieldInfo.SetValue(persistedComp, savedField.Data);
                   }
                   break;
                 default:
