@@ -32,9 +32,7 @@ namespace Assets.Scripts.Service
 			{
 				return catalogReferenceComponent.Catalog;
 			}
-			var catalogDataComponent = obj.GetComponent<CatalogData>();
-
-			return catalogDataComponent;
+			return obj.GetComponent<CatalogData>();
 		}
 
 		public CatalogData GetCatalog(GameObject obj)
@@ -52,9 +50,7 @@ namespace Assets.Scripts.Service
 				}
 				else
 				{
-					var catalogDataComponent = obj.GetComponent<CatalogData>();
-
-					retval = catalogDataComponent;
+					retval = obj.GetComponent<CatalogData>();
 				}
 
 				// Null results are cached too, and entries are keyed by instance id and never

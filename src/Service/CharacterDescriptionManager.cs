@@ -283,8 +283,7 @@ namespace Assets.Scripts.Service
         {
             if(mFactionPredefinedChars.ContainsKey(factionType))
             {
-                SimpleCharacterDescription def = mFactionPredefinedChars[factionType].GetDescription(id);
-                return def;
+                return mFactionPredefinedChars[factionType].GetDescription(id);
             }
 
             return null;

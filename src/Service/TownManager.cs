@@ -122,8 +122,7 @@ namespace Assets.Scripts.Service
         public bool CanTownAcceptApplicants()
         {
             int numPlayerMembers = Services.Factions.GetFactionMemberCount(FactionManager.FactionType.PLAYER);
-            int populationLimit = this.mPopulationLimit;
-            return numPlayerMembers < populationLimit;
+            return numPlayerMembers < this.mPopulationLimit;
         }
 
         // Spawn accepted town member and send him to the town via interaction queue
