@@ -18,9 +18,9 @@ namespace Assets.Scripts.Components.Tuning
         public void SetResourceName(string name) { m_ResourceName = name; }
 
         [ContextMenu("Reset Name")]
-        public void ForceUpdateMesh()
+        public void ResetName()
         {
-            // Clears the stored name; the menu label and the method name do not describe this.
+            // Clears the stored name.
             m_ResourceName = null;
         }
     }
