@@ -1,5 +1,6 @@
 using Assets.Scripts.HelperClasses;
 using Assets.Scripts.Service;
+using Assets.Scripts.Service.DateTime;
 using UnityEngine;
 
 /// <summary>
@@ -70,7 +71,7 @@ namespace Assets.Scripts.Components
         {
             float hours = Services.DateTime.GetHourOfDay();
             // Normalises the hour for the curves, e.g. 18h becomes 0.75.
-            var time = hours / 24.0f;
+            var time = hours / TimeConstants.kHoursPerDay;
 
             mSunLight.intensity = SunIntensityCurve.Evaluate(time);
 

@@ -15,7 +15,7 @@ namespace Assets.Scripts.Components
             {
                 var objectIdComponent = Utils.GetOrAddComponent<ObjectIdComponent>(gameObject);
                 // Runs on every editor validation while enabled, forcing the id to -1 each time.
-                objectIdComponent.ForceAssignNewStaticObjectId(-1L);
+                objectIdComponent.ForceAssignNewStaticObjectId(ObjectManager.kTerrainObjectId);
             }
         }
     }

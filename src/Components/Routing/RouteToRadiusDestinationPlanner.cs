@@ -37,7 +37,7 @@ namespace Assets.Scripts.Components.Routing
       }
       // Spacing is a fraction of a full turn. A spacing of 0.1 gives a step of about 0.628 rad,
       // which is 10 points per ring.
-      mAngleStepRadians = Mathf.PI * 2 * spacing;
+      mAngleStepRadians = k2PI * spacing;
     }
 
     protected void GenerateDestinations()
@@ -69,7 +69,7 @@ namespace Assets.Scripts.Components.Routing
       while (distanceFromCenter <= maxRadius)
       {
         float angle = 0;
-        while (angle < 2 * Mathf.PI)
+        while (angle < k2PI)
         {
           // Each point gets up to ±π/10 of random jitter, so the generated points differ from call
           // to call.
