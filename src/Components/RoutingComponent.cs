@@ -269,8 +269,7 @@ namespace Assets.Scripts.Components
         /// <returns>Whether or not the object is known to be unreachable.</returns>
         public bool IsUnreachable(long objId)
         {
-            bool isUnreachable = mUnreachableObjectIds.Contains(objId);
-            return isUnreachable;
+            return mUnreachableObjectIds.Contains(objId);
         }
         public void AddToUnreachableObjects(long objId)
         {
