@@ -86,14 +86,14 @@ namespace Assets.Scripts.Interactions.Definitions
 						this.mPushedInteractionB = defA.SocialBDefinition.CreateAndSetupInstance(interactionData) as SocialB.SocialBInteraction;
             // Linked before queueing so the B side can watch this interaction's state as soon as
             // it runs.
-            this.mPushedInteractionB.Link((Interaction) this);
+            this.mPushedInteractionB.Link(this);
             // A refused push leaves no B side, which the RequireTargetToRespond check below treats
             // as failure.
-            if (!this.mTargetInteractionQueue.Add((Interaction) this.mPushedInteractionB))
-              this.mPushedInteractionB = (SocialB.SocialBInteraction) null;
+            if (!this.mTargetInteractionQueue.Add(this.mPushedInteractionB))
+              this.mPushedInteractionB = null;
           }
         }
-        if (defA.RequireTargetToRespond && (Interaction) this.mPushedInteractionB == null)
+        if (defA.RequireTargetToRespond && this.mPushedInteractionB == null)
         {
           this.AddExitReason(Interaction.ExitReason.LINKED_INTERACTION_FAILED);
           yield break;
@@ -101,12 +101,12 @@ namespace Assets.Scripts.Interactions.Definitions
 
         else
         {
-          if ((Interaction) this.mPushedInteractionB != null)
+          if (this.mPushedInteractionB != null)
             yield return new UnityEngine.WaitUntil(new System.Func<bool>(this.IsTargetInteractionBReady));
           // Reaching here after the timeout with an unready B side ends the interaction when a
           // response is required.
           if (defA.RequireTargetToRespond 
-            && ((Interaction) this.mPushedInteractionB == null 
+            && (this.mPushedInteractionB == null 
                 || !this.mPushedInteractionB.IsReady))
           {
             this.AddExitReason(ExitReason.LINKED_INTERACTION_FAILED);
@@ -118,20 +118,20 @@ namespace Assets.Scripts.Interactions.Definitions
             this.AddAnimationCallback(this.GetAnimationTriggerId(), new AnimEventTrigger.AnimationEventCallback(this.OnSocialEvent));
             // Both sides report the same trigger id to OnSocialEvent, so one handler sees events
             // from either animation.
-            if ((Interaction) this.mPushedInteractionB != null)
+            if (this.mPushedInteractionB != null)
               this.mPushedInteractionB.AddAnimationCallback(this.GetAnimationTriggerId(), new AnimEventTrigger.AnimationEventCallback(this.OnSocialEvent));
             if (!this.HasAnyExitReason)
             {
               // The B animation starts without yielding so both animations play together; only A's
               // is awaited.
-              if ((Interaction) this.mPushedInteractionB != null && this.mPushedInteractionB.IsReady)
+              if (this.mPushedInteractionB != null && this.mPushedInteractionB.IsReady)
                 this.mPushedInteractionB.PlayAnimationNoYield(this.GetBAnimationName());
               yield return this.PlayAnimation(this.GetAnimationName());
             }
             // Runs after the animation, or directly when an exit reason was set, so subclasses
             // always get the end call.
             this.OnSocialEnd();
-            if ((Interaction) this.mPushedInteractionB != null)
+            if (this.mPushedInteractionB != null)
               this.mPushedInteractionB.OnSocialEnd();
           }
         }
@@ -208,7 +208,7 @@ namespace Assets.Scripts.Interactions.Definitions
 
       public void DeLink()
       {
-        this.mMasterInteraction = (Interaction) null;
+        this.mMasterInteraction = null;
       }
 
       /// <summary>
@@ -246,7 +246,7 @@ namespace Assets.Scripts.Interactions.Definitions
         this.mIsReady = true;
         yield return new UnityEngine.WaitUntil(new System.Func<bool>(this.IsMasterInteractionFinished));
         // Drops the reference so the finished A interaction is not held.
-        this.mMasterInteraction = (Interaction) null;
+        this.mMasterInteraction = null;
       }
 
       public virtual void OnSocialEnd()
@@ -265,7 +265,7 @@ namespace Assets.Scripts.Interactions.Definitions
 		public override bool Test(GameObject actor, GameObject target, bool isAutonomous)
 		{
 			FarmComponent farm = target.GetComponent<FarmComponent>();
-			if ((Object)farm == (Object)null || !farm.CanBeTended) 
+			if (farm == null || !farm.CanBeTended) 
 				return false;
 
 			return CanPerformActivity(actor, ProfessionActivity.TendFarm);
@@ -339,7 +339,7 @@ namespace Assets.Scripts.Interactions.Definitions
     public override float GetScoreMultiplier(InteractionData data)
     {
       TimeEnabledComponent component = data.Target.GetComponent<TimeEnabledComponent>();
-      if ((Object)component != (Object)null && !component.IsEnabled())
+      if (component != null && !component.IsEnabled())
         return 0.0f;
       return base.GetScoreMultiplier(data);
     }
@@ -376,7 +376,7 @@ namespace Assets.Scripts.Interactions.Definitions
       {
         TimeEnabledComponent component = this.Target.GetComponent<TimeEnabledComponent>();
         // Motive changes apply when the target has no TimeEnabledComponent or it is enabled.
-        if (!((Object) component != (Object) null) || component.IsEnabled())
+        if (!(component != null) || component.IsEnabled())
           base.ApplyMotiveChanges();
       }
     }

@@ -107,7 +107,7 @@ namespace Assets.Scripts.Interactions.Definitions
                 float energyGain = def.IsNap() ? def.EnergyGainPerHourNap : def.EnergyGainPerHourSleep;
                 // Per-hour gain spread over minutes: 4 per hour over 60 minutes gives about 0.067
                 // per minute.
-                mEnergyGainPerMinute = energyGain * (1f / (float)TimeConstants.kMinutesPerHour);
+                mEnergyGainPerMinute = energyGain * (1f / TimeConstants.kMinutesPerHour);
 
                 var maxSleepTime = (def.IsNap() ? def.MaxNapHours : def.MaxSleepHours) * TimeConstants.kMinutesPerHour;
 
