@@ -242,8 +242,7 @@ namespace Assets.Scripts.Interactions
 
         public Interaction GetTransition()
         {
-            Interaction transition = mActorAutonomyComponent.GetTransitionForInteraction( this );
-            return transition;
+            return mActorAutonomyComponent.GetTransitionForInteraction( this );
         }
 
         // Called at the top of Run() to give the interaction a chance to do any needed initialization or preload

@@ -309,9 +309,7 @@ namespace Assets.Scripts.Interactions
 			score += postureConstant;
 
 			// The subclass multiplier scales the whole score, motive part included.
-			var scoreMultiplier = score * GetScoreMultiplier(data);
-
-			return scoreMultiplier;
+			return score * GetScoreMultiplier(data);
 		}
 
 		/// <summary>

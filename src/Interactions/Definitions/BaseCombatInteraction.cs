@@ -40,8 +40,7 @@ namespace Assets.Scripts.Interactions.Definitions
 			}
 
 			// The larger of the two, so both agents keep their spacing.
-			var stopDistance = actorRadius > targetRadius ? actorRadius : targetRadius;
-			return stopDistance;
+			return actorRadius > targetRadius ? actorRadius : targetRadius;
 		}
 	} 
 } // namespace Assets.Scripts.Interactions.Definitions

@@ -46,9 +46,7 @@ namespace Assets.Scripts.Interactions.Definitions
         public override bool Test( GameObject actor, GameObject target, bool isAutonomous )
         {
             // A character cannot attack itself.
-            bool sameObject = actor == target;
-
-            if( sameObject )
+            if( actor == target )
                 return false;
 
             Assets.Scripts.Service.FactionManager.FactionReaction faction = Services.Factions.GetFactionReaction( actor, target );
