@@ -152,8 +152,8 @@ namespace Assets.Scripts.Interactions.Definitions
                     }
                 }
 
-                var my = this.InteractionDefinition as HarvestGatherableFromSource;
-                var harvestRadius = my.HarvestMultipleRadius;
+                var definition = this.InteractionDefinition as HarvestGatherableFromSource;
+                var harvestRadius = definition.HarvestMultipleRadius;
                 GameObject nextObjectToHarvest = GetNextObjectToHarvest(target, activity, harvestRadius);
 
                 var continuingToHarvest = false;

@@ -129,10 +129,10 @@ namespace Assets.Scripts.Interactions.Definitions
 
             void OnSleepLoop(float minutesDelta)
             {
-                var energyComp = mActorMotiveComponent.GetMotiveData(Motive.ENERGY);
-                energyComp.ChangeValue(mEnergyGainPerMinute * minutesDelta);
+                var energyMotive = mActorMotiveComponent.GetMotiveData(Motive.ENERGY);
+                energyMotive.ChangeValue(mEnergyGainPerMinute * minutesDelta);
                 // Reaching full energy ends the loop early with success.
-                if (energyComp.Value >= energyComp.MaxValueWithOverride)
+                if (energyMotive.Value >= energyMotive.MaxValueWithOverride)
                 {
                     AddExitReason(ExitReason.SUCCESS);
                 }
