@@ -10,15 +10,14 @@ namespace Assets.Scripts.UI.Widgets
 	{
 		[SerializeField]
 		private TextMeshProUGUI m_DateTimeText;
-		private int mPreviousMinutes = 0;
+		private int mDisplayedMinutes = 0;
 		void Update()
 		{
 			FormattedDate formattedDate = Services.DateTime.GetFormattedDate();
 			// Minutes are shown in 5-minute steps. For example, 12:07 shows 12:05.
-			mPreviousMinutes = formattedDate.Minutes - formattedDate.Minutes % 5;
+			mDisplayedMinutes = formattedDate.Minutes - formattedDate.Minutes % 5;
 			// Minutes under 10 get a leading zero, as in 9:05.
-			string text = $"{formattedDate.Hours}:{(mPreviousMinutes < 10 ? "0" : string.Empty) + mPreviousMinutes}";
-			m_DateTimeText.text = text;
+			m_DateTimeText.text = $"{formattedDate.Hours}:{(mDisplayedMinutes < 10 ? "0" : string.Empty) + mDisplayedMinutes}";
 		}
 	}
 }
