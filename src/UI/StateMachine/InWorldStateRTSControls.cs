@@ -335,8 +335,8 @@ namespace Assets.Scripts.UI.StateMachine
 					Services.UI.Tooltip.Hide(this.mTooltipId);
 				}
 				this.mTooltipId = 0;
-				var characterSelected = OnMouseOver(hitObject, raycast.point);
-				if (!characterSelected)
+				var selectableOrInteractable = OnMouseOver(hitObject, raycast.point);
+				if (!selectableOrInteractable)
 				{
 					OnMouseExit();
 				}
@@ -498,7 +498,7 @@ namespace Assets.Scripts.UI.StateMachine
 				// The box is 5 units tall, so characters on slightly uneven ground still overlap
 				// it.
 				var scale = new Vector3(size.x, 5f, size.y);
-				var p = this.mSelectionDrawer.GetCenter();
+				var center = this.mSelectionDrawer.GetCenter();
 				// Releases smaller than a 1-unit squared size are treated as clicks and select
 				// nothing.
 				if (size.sqrMagnitude > 1)
@@ -506,7 +506,7 @@ namespace Assets.Scripts.UI.StateMachine
 					var halfExtents = scale / 2f;
 					// first clear the selected list if you haven't already
 					bool clearedList = false;
-					var overlaps = Physics.OverlapBox(p, halfExtents,
+					var overlaps = Physics.OverlapBox(center, halfExtents,
 						this.mSelectionDrawer.transform.rotation, Utils.LayersMasks.GameObject);
 					for (int i = 0; i < overlaps.Length; i++)
 					{
