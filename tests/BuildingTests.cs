@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Interactions.Definitions;
 using Assets.Scripts.Service;
+using Assets.Scripts.Service.DateTime;
 using Assets.Scripts.Service.Events;
 using Assets.Scripts.UI.StateMachine;
 using Assets.Scripts.UI.Widgets.Building;
@@ -212,7 +213,7 @@ namespace Game.Tests
             StepUntil(game, () => profession.KnowsRecipe(recipe), 1000);
 
             // 120 minutes at INTELLECT 4: 120 * 0.96.
-            Assert.InRange((Services.DateTime.GameTicksElapsed - start) / 60000f, 115f, 135f);
+            Assert.InRange((Services.DateTime.GameTicksElapsed - start) / (float)TimeConstants.kMillisecondsPerMinute, 115f, 135f);
             game.Step(1);
             Assert.False(shop.Overlay.gameObject.activeSelf || queue.HasInteraction(GlobalGameData.Tuning.LearnRecipe));
             game.Execute("click");

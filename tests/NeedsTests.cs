@@ -12,6 +12,7 @@ using Assets.Scripts.Components.Stats;
 using Assets.Scripts.Interactions;
 using Assets.Scripts.Interactions.Definitions;
 using Assets.Scripts.Service;
+using Assets.Scripts.Service.DateTime;
 using Example;
 using TMPro;
 using UnityEngine;
@@ -61,7 +62,7 @@ namespace Game.Tests
         private static void Queue(string definition, GameObject actor, GameObject target, Priority priority = Priority.USER_DIRECTED) =>
             Tuning<InteractionDefinition>(definition).Queue(new List<InteractionData> { new InteractionData(actor, target, priority) });
 
-        private static float Hours() => Services.DateTime.GameTicksElapsed / 3600000f;
+        private static float Hours() => Services.DateTime.GameTicksElapsed / (float)TimeConstants.kMillisecondsPerHour;
 
         // The clock's tuned speed (game seconds per real second), raised until the hour of day is reached.
         private static void FastForwardTo(GameDriver game, float hour)
@@ -90,7 +91,7 @@ namespace Game.Tests
             FastForwardTo(game, 1f);
             Assert.Equal(1, Services.DateTime.GetFormattedDate().Days);
             Assert.Equal("Days Remaining: 3", UIText("TimeRemainingText"));
-            Assert.Equal(8, new Assets.Scripts.Service.DateTime.FormattedDate(25L * 86400000 + 8 * 3600000).Hours);
+            Assert.Equal(8, new FormattedDate(25L * TimeConstants.kMillisecondsPerDay + 8 * TimeConstants.kMillisecondsPerHour).Hours);
             Assert.Empty(game.Errors);
         }
 

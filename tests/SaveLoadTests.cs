@@ -7,6 +7,7 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Motives;
 using Assets.Scripts.LevelInitialization;
 using Assets.Scripts.Service;
+using Assets.Scripts.Service.DateTime;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -207,7 +208,7 @@ namespace Game.Tests
             })
                 .Concat(Enum.GetValues<InventoryItemType>().Select(type => (type.ToString(), (float)Services.InventoryManager.GetCount(type))))
                 .Concat(FindAll<BuildingComponent>().Select(b => (b.name + " complete", b.IsBuildingComplete() ? 1f : 0f)))
-                .Append(("hours", Services.DateTime.GameTicksElapsed / 3600000f))
+                .Append(("hours", Services.DateTime.GameTicksElapsed / (float)TimeConstants.kMillisecondsPerHour))
                 .Append(("objectives", Services.Objectives.GetObjectives().Count()));
             return state.OrderBy(entry => entry.Item1).ToArray();
         }
