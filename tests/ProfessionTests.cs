@@ -123,7 +123,7 @@ namespace Game.Tests
             Assert.Equal("Squire", Prof(ada).Tuning.name);
             Assert.Equal(0, Services.InventoryManager.GetCount(token));
             // Leaving the architect profession released the apprentice.
-            Assert.Equal(0, Prof(apprentice).MasterId);
+            Assert.Equal(ObjectManager.kInvalidObjectId, Prof(apprentice).MasterId);
             Assert.Empty(game.Errors);
         }
 
@@ -214,7 +214,7 @@ namespace Game.Tests
             villagers[1].GetComponent<ProfessionComponent>().RequestChangeToProfession(Prof(squire).Tuning);
             game.Execute("wait 3");
             Assert.Equal("Squire", Prof(villagers[1]).Tuning.name);
-            Assert.Equal(0, Prof(villagers[1]).MasterId);
+            Assert.Equal(ObjectManager.kInvalidObjectId, Prof(villagers[1]).MasterId);
             Assert.Empty(game.Errors);
         }
 
