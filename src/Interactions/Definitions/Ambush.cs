@@ -376,7 +376,7 @@ namespace Assets.Scripts.Interactions.Definitions
       {
         TimeEnabledComponent component = this.Target.GetComponent<TimeEnabledComponent>();
         // Motive changes apply when the target has no TimeEnabledComponent or it is enabled.
-        if (!(component != null) || component.IsEnabled())
+        if (component == null || component.IsEnabled())
           base.ApplyMotiveChanges();
       }
     }
