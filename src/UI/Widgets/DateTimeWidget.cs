@@ -10,14 +10,13 @@ namespace Assets.Scripts.UI.Widgets
 	{
 		[SerializeField]
 		private TextMeshProUGUI m_DateTimeText;
-		private int mDisplayedMinutes = 0;
 		void Update()
 		{
 			FormattedDate formattedDate = Services.DateTime.GetFormattedDate();
 			// Minutes are shown in 5-minute steps. For example, 12:07 shows 12:05.
-			mDisplayedMinutes = formattedDate.Minutes - formattedDate.Minutes % 5;
+			int displayedMinutes = formattedDate.Minutes - formattedDate.Minutes % 5;
 			// Minutes under 10 get a leading zero, as in 9:05.
-			m_DateTimeText.text = $"{formattedDate.Hours}:{(mDisplayedMinutes < 10 ? "0" : string.Empty) + mDisplayedMinutes}";
+			m_DateTimeText.text = $"{formattedDate.Hours}:{(displayedMinutes < 10 ? "0" : string.Empty) + displayedMinutes}";
 		}
 	}
 }
